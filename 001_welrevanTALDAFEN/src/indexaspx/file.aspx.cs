@@ -1,0 +1,34 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using welrevan.UI;
+
+namespace welrevan._TALDAFEN.indexaspx
+{
+    public class file : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            int count = Request.Files.Count;
+            HttpPostedFile uploadFile = Request.Files[0];
+            string img = "";
+            string uploadpath =Request.Form["uploadpath"]!=null?Request.Form["uploadpath"].ToString().Trim():"";
+
+            img = Server.MapPath("uploadconfig.xml");
+
+            string str = UI.xinya.upload.uploadImage(img, uploadpath, uploadFile);
+            string[] par=str.Split('|');
+            Literal li = new Literal();
+            li.Text = @"<script>window.parent.LoadIMG('"+par[0].ToString()+"');</script>";
+            this.Controls.Clear();
+            this.Controls.Add(li);
+        }
+        private void test(string str)
+        {
+            Response.Write(str);
+            Response.End();
+        }
+    }
+}
