@@ -262,5 +262,45 @@ namespace welrevan.Data
             // Callers must handle null when the connection type was not recognised.
             return null;
         }
+
+        /// <summary>
+        /// 带参数的操作语句,values依次对应@p0,@p1...
+        /// </summary>
+        public string Operate(CommandType cmdType, string cmdText, string Placeholder, params object[] values)
+        {
+            if (isAccess)
+                return ac.Operate(cmdType, cmdText, null, parms(values, (n, v) => new OleDbParameter(n, v)));
+            else if (isSqlData)
+                return sd.Operate(cmdType, cmdText, null, parms(values, (n, v) => new SqlParameter(n, v)));
+            return null;
+        }
+        /// <summary>
+        /// 带参数的查询语句,返回查询内容的字符串
+        /// </summary>
+        public string Select(CommandType cmdType, string cmdText, string Placeholder, params object[] values)
+        {
+            if (isAccess)
+                return ac.Select(cmdType, cmdText, null, parms(values, (n, v) => new OleDbParameter(n, v)));
+            else if (isSqlData)
+                return sd.Select(cmdType, cmdText, null, parms(values, (n, v) => new SqlParameter(n, v)));
+            return null;
+        }
+        /// <summary>
+        /// 带参数的查询语句,返回查询内容的 DataSet
+        /// </summary>
+        public DataSet ds(CommandType cmdType, string cmdText, string Placeholder, params object[] values)
+        {
+            if (isAccess)
+                return ac.ds(cmdType, cmdText, null, parms(values, (n, v) => new OleDbParameter(n, v)));
+            else if (isSqlData)
+                return sd.ds(cmdType, cmdText, null, parms(values, (n, v) => new SqlParameter(n, v)));
+            return null;
+        }
+        private static T[] parms<T>(object[] values, Func<string, object, T> make)
+        {
+            T[] p = new T[values.Length];
+            for (int i = 0; i < p.Length; i++) p[i] = make("@p" + i, values[i]);
+            return p;
+        }
     }
 }

@@ -164,10 +164,10 @@ namespace welrevan.Data
 
                         // Here DATA_TYPE holds the type name itself, so no code lookup is needed.
                         DataTypeGo = tb[k]["DATA_TYPE"].ToString().Trim();
-                        // ntext and int are written bare. Every other type gets its
+                        // ntext, int and datetime are written bare. Every other type gets its
                         // CHARACTER_MAXIMUM_LENGTH in parentheses, so nvarchar with length 50
                         // becomes nvarchar(50).
-                        if (DataTypeGo == "ntext" || DataTypeGo == "int")
+                        if (DataTypeGo == "ntext" || DataTypeGo == "int" || DataTypeGo == "datetime")
                         { }
                       else
                         {
@@ -175,10 +175,14 @@ namespace welrevan.Data
                         }
                         DataTypeGo = " "+DataTypeGo;
 
-                        // The server wraps defaults in parentheses, and all of them are removed
-                        // here, so ((0)) becomes 0 and ('abc') becomes 'abc'.
-                        if (tb[k]["COLUMN_DEFAULT"].ToString().Trim() != "")
-                            DataDefault = " default " + tb[k]["COLUMN_DEFAULT"].ToString().Trim().Replace("(","").Replace(")","");
+                        // The server wraps defaults in parentheses, and the wrapping ones are
+                        // removed here, so ((0)) becomes 0, ('abc') becomes 'abc' and
+                        // (getdate()) becomes getdate().
+                        string def = tb[k]["COLUMN_DEFAULT"].ToString().Trim();
+                        while (def.StartsWith("(") && def.EndsWith(")"))
+                            def = def.Substring(1, def.Length - 2);
+                        if (def != "")
+                            DataDefault = " default " + def;
 
 
                         csql += "," + tb[k]["COLUMN_NAME"].ToString().Trim() + DataTypeGo + IsNullable + DataDefault;
