@@ -19,7 +19,7 @@ namespace welrevan._TALDAFEN.aspx
         }
         public string webUrl(string str)
         {
-            string thisurl=Request.Url.Host+"/"+str;
+            string thisurl="http://"+Request.Url.Authority+"/"+str;
             Common.webconfig myconfig=new  Common.webconfig("/");
             string[] tranlist=myconfig.GetConnectionString ("hosttranlist").Split (',');
             foreach (string item in tranlist)

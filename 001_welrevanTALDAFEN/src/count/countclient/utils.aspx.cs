@@ -65,7 +65,7 @@ namespace welrevan._TALDAFEN.count.countclient
         }
         private string document(string instr)
         {
-            instr = instr.Replace("'", @"'");
+            instr = instr.Replace("'", @"\'");
             return "document.writeln('&nbsp;&nbsp;" + instr + "');";
         }
         private void done(string str)

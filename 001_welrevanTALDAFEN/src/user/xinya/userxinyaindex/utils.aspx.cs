@@ -34,9 +34,11 @@ namespace welrevan._TALDAFEN.user.xinya.userxinyaindex
                         page=Convert.ToInt16(Request.QueryString["page"]);
                     string substr = Request.RawUrl.ToLower();
                     if (substr.IndexOf("showtype=") != -1)
+                    {
                         substr = substr.Substring(substr.LastIndexOf("showtype=") + 9);
-                    if (substr.IndexOf("&") != -1)
-                        substr = substr.Substring(0, substr.IndexOf("&"));
+                        if (substr.IndexOf("&") != -1)
+                            substr = substr.Substring(0, substr.IndexOf("&"));
+                    }
                     else substr = "";
                     string sqlstr = "";
                     if (url == "psort")

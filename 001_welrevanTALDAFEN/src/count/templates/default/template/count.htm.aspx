@@ -1,0 +1,1 @@
+<a href="---$$$url$$$---" target="_blank">---$$$banben$$$---</a> 已下载 <b>---$$$counts$$$---</b> 次

@@ -1,0 +1,3 @@
+<div class="foot">---$$$webtitle$$$---</div>
+</body>
+</html>
