@@ -9,7 +9,8 @@ ROOT=$PWD
 SITE_PORT=${SITE_PORT:-8080}
 TEST_PORT=${TEST_PORT:-8081}
 SQLSERVER_PORT=${SQLSERVER_PORT:-14330}
-export MONO_IOMAP=all SQLSERVER_PORT DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1
+# MONO_MANAGED_WATCHER=disabled: Mono 重启应用时若 web.config 接连改动会丢失请求(504),程序自己读写 web.config,不需要监视
+export MONO_IOMAP=all MONO_MANAGED_WATCHER=disabled SQLSERVER_PORT DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1
 RUN=$ROOT/.run
 mkdir -p "$RUN"
 PIDS=()
@@ -108,11 +109,14 @@ case "${1:-}" in
   test)
     install_missing
     start_postgres
-    psql -d postgres -qc "drop database if exists taldafen_test" && createdb taldafen_test
+    dropdb --if-exists --force taldafen_test
+    createdb taldafen_test
     build
     start_stub
     rm -rf "$RUN/test-site"
-    cp -r 001_welrevanTALDAFEN/src "$RUN/test-site"
+    mkdir -p "$RUN/test-site"
+    # 只复制项目的文件和 bin,不带运行时留下的上传、采集任务和安装锁文件
+    (cd 001_welrevanTALDAFEN/src && { git ls-files -co --exclude-standard .; echo bin; } | tar -cf - -T -) | tar -xf - -C "$RUN/test-site"
     sed -i 's/database=taldafen;/database=taldafen_test;/' "$RUN/test-site/web.config"
     start_site "$RUN/test-site" "$TEST_PORT" test
     SITE_URL="http://127.0.0.1:$TEST_PORT" SITE_DIR="$RUN/test-site" dotnet test tests/welrevan.Tests/welrevan.Tests.csproj

@@ -29,14 +29,14 @@ while (true)
 /// </summary>
 static class Schema
 {
-    static readonly HashSet<string> ready = new HashSet<string>();
     /// <summary>
-    /// 每个数据库第一次登录时建视图
+    /// 登录时视图还没有就建
     /// </summary>
     public static void Prepare(NpgsqlConnection conn)
     {
-        lock (ready)
-            if (ready.Add(conn.Database)) new NpgsqlCommand(Views, conn).ExecuteNonQuery();
+        lock (Views)
+            if ((bool)new NpgsqlCommand("select to_regclass('tds_schema.columns') is null", conn).ExecuteScalar())
+                new NpgsqlCommand(Views, conn).ExecuteNonQuery();
     }
     public const string Views = @"
 create schema if not exists tds_schema;
@@ -342,7 +342,7 @@ class Session
                 long count = 0;
                 if (reader.FieldCount > 0)
                 {
-                    Columns(reader);
+                    Columns(reader, statements[i]);
                     while (reader.Read()) { Row(reader); count++; }
                 }
                 else count = Math.Max(0, reader.RecordsAffected);
@@ -365,7 +365,10 @@ class Session
 
     static bool IsInt(Type t) => t == typeof(int) || t == typeof(short) || t == typeof(byte);
 
-    void Columns(NpgsqlDataReader r)
+    /// <summary>
+    /// 列名按语句里的写法(PostgreSQL 把未加引号的名称变成小写)
+    /// </summary>
+    void Columns(NpgsqlDataReader r, string statement)
     {
         U8(0x81); U16(r.FieldCount);
         for (int i = 0; i < r.FieldCount; i++)
@@ -375,7 +378,8 @@ class Session
             if (IsInt(t)) { U8(0x26); U8(4); }
             else if (t == typeof(long)) { U8(0x26); U8(8); }
             else { U8(0xE7); U16(0xFFFF); outbuf.Write(Collation); }
-            BVarChar(r.GetName(i));
+            Match written = Regex.Match(statement, @"(?<![\w@])" + Regex.Escape(r.GetName(i)) + @"(?!\w)", RegexOptions.IgnoreCase);
+            BVarChar(written.Success ? written.Value : r.GetName(i));
         }
     }
 

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" Inherits="welrevan._TALDAFEN.indexaspx.database" %>
+<%@ Page Language="C#" AutoEventWireup="true" EnableEventValidation="false" Inherits="welrevan._TALDAFEN.indexaspx.database" %>
 <!DOCTYPE html>
 <html>
 <head><meta charset="utf-8" /><title>数据库结构</title></head>

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" Inherits="welrevan._TALDAFEN.xinya.admin.aspx.updatetable" %>
+<%@ Page Language="C#" AutoEventWireup="true" EnableEventValidation="false" Inherits="welrevan._TALDAFEN.xinya.admin.aspx.updatetable" %>
 <!DOCTYPE html>
 <html>
 <head><meta charset="utf-8" /><title>新闻分类路径</title></head>

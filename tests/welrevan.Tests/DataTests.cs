@@ -1,0 +1,73 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace welrevan.Tests
+{
+    /// <summary>
+    /// 数据库工具页和 welrevan.Data 经 SQL Server 替身的调用
+    /// </summary>
+    public class DataTests
+    {
+        const string conn = "connstr=server=127.0.0.1,14330;database=taldafen_test;user id=sa;password=sa;";
+
+        [Fact]
+        public void BackupGetTablesCountsRowsAndDeletesFile()
+        {
+            var ld = Site.Db();
+            ld.Operate(CommandType.Text, "insert into [place](title) values('backup')", null);
+            string places = Site.Value("select count(0) from [place]");
+            string[] parts = Site.Post("/indexaspx/backup.aspx", "optype", "gettables", "connstr", conn.Substring(8)).Split('|');
+            Assert.Equal("OK共13个表", parts[0]);
+            int index = Array.IndexOf(parts[1].Split(','), "place");
+            Assert.Equal(places, parts[2].Split(',')[index]);
+            Assert.Equal("WRONG", Site.Post("/indexaspx/backup.aspx", "optype", "drop", "connstr", conn.Substring(8), "table", "place", "tofile", "/bk.sql"));
+            File.WriteAllText(Site.File("bk.sql"), "x");
+            Assert.Equal("OK", Site.Post("/indexaspx/backup.aspx", "optype", "deltofile", "tofile", "/bk.sql"));
+            Assert.False(File.Exists(Site.File("bk.sql")));
+        }
+
+        [Fact]
+        public void DatabasePageListsTablesAndShowsColumns()
+        {
+            Site.Db();
+            string html = Site.Get("/indexaspx/database.aspx");
+            Assert.Contains("value=\"news\"", html);
+            Assert.Contains("server=127.0.0.1,14330", html);
+            string columns = Site.PostBack("/indexaspx/database.aspx", html, "news", "news");
+            Assert.Contains("COLUMN_NAME:nsort_id<br/>", columns);
+            Assert.Contains("DATA_TYPE:nvarchar<br/>CHARACTER_MAXIMUM_LENGTH:100", columns);
+            Assert.Contains("IS_NULLABLE:NO", columns);
+        }
+
+        [Fact]
+        public void BackupScriptRebuildsTablesAndRows()
+        {
+            var ld = Site.Db();
+            ld.Operate(CommandType.Text, "insert into [countinfo](sort_id,host,ip) values(7,'it''s','1.2.3.4')", null);
+            string[] tables = ld.getTables();
+            string[] before = tables.Select(t => ld.Select(CommandType.Text, "select count(0) from [" + t + "]", null)).ToArray();
+            string script = ld.bkDataBase(true);
+            Assert.StartsWith("drop table [autocomplete]drop table [common]", script);
+            Assert.Equal("OK", ld.reDataBase(script));
+            Assert.Equal(before, tables.Select(t => ld.Select(CommandType.Text, "select count(0) from [" + t + "]", null)).ToArray());
+            DataRow row = ld.ds(CommandType.Text, "select * from [countinfo] where sort_id=7", null).Tables[0].Rows[0];
+            Assert.Equal("it\"s", row["host"]);
+            Assert.NotEqual("", row["addtime"].ToString());
+            Assert.Equal("int", ld.drGetSchema("countinfo").First(r => (string)r["COLUMN_NAME"] == "id")["DATA_TYPE"]);
+        }
+
+        [Fact]
+        public void BatchRunsEveryStatementAndReturnsTheError()
+        {
+            var ld = Site.Db();
+            string result = ld.Operate(CommandType.Text, "insert into [lang](title) values('batch1')insert into [nosuch](title) values('x')insert into [lang](title) values('batch2')", null);
+            Assert.Contains("nosuch", result);
+            Assert.Equal("2", Site.Value("select count(0) from [lang] where title like 'batch%'"));
+            Assert.Equal("OK", ld.Operate(CommandType.Text, "delete from [lang] where title=@p0", null, "batch1"));
+            Assert.Equal("1", ld.Select(CommandType.Text, "select count(0) from [lang] where title like @p0", null, "batch%"));
+        }
+    }
+}
