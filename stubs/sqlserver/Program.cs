@@ -41,7 +41,7 @@ static class Schema
     public const string Views = @"
 create schema if not exists tds_schema;
 create or replace view tds_schema.sysobjects as
-  select table_name::text as name, 'U'::text as xtype, table_name::text as id from information_schema.tables
+  select table_name::text as name, 'U'::text as xtype from information_schema.tables
   where table_schema = 'public' and table_type = 'BASE TABLE';
 create or replace view tds_schema.tables as
   select current_database()::text as table_catalog, 'dbo'::text as table_schema, table_name::text as table_name, 'BASE TABLE'::text as table_type
@@ -63,8 +63,7 @@ create or replace view tds_schema.columns as
     c.numeric_precision_radix::int as numeric_precision_radix, c.numeric_scale::int as numeric_scale, c.datetime_precision::int as datetime_precision,
     null::text as character_set_catalog, null::text as character_set_schema,
     case when c.data_type in ('text', 'character varying', 'character') then 'UNICODE' end as character_set_name,
-    null::text as collation_catalog, null::text as collation_schema, null::text as collation_name,
-    null::text as domain_catalog, null::text as domain_schema, null::text as domain_name
+    null::text as collation_catalog
   from information_schema.columns c join information_schema.tables t on t.table_schema = c.table_schema and t.table_name = c.table_name
   where c.table_schema = 'public' and t.table_type = 'BASE TABLE';";
 }

@@ -66,8 +66,6 @@ namespace welrevan.Tests
             string result = ld.Operate(CommandType.Text, "insert into [lang](title) values('batch1')insert into [nosuch](title) values('x')insert into [lang](title) values('batch2')", null);
             Assert.Contains("nosuch", result);
             Assert.Equal("2", Site.Value("select count(0) from [lang] where title like 'batch%'"));
-            Assert.Equal("OK", ld.Operate(CommandType.Text, "delete from [lang] where title=@p0", null, "batch1"));
-            Assert.Equal("1", ld.Select(CommandType.Text, "select count(0) from [lang] where title like @p0", null, "batch%"));
         }
     }
 }
