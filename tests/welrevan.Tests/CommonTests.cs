@@ -30,6 +30,13 @@ namespace welrevan.Tests
         }
 
         [Fact]
+        public void PlainPagesOpen()
+        {
+            foreach (string page in new[] { "/indexaspx/index.aspx", "/user/aspx/common.aspx", "/user/aspx/soft.aspx", "/user/aspx/xinya.aspx", "/caiji/alibabazh/caiji.aspx", "/caiji/aspx/index.aspx" })
+                Assert.Contains("<form method=\"post\"", Site.Get(page));
+        }
+
+        [Fact]
         public void IpPageGivesProvinceCityAndDistrict()
         {
             Assert.Equal("江苏", Site.Get("/aspx/ip.aspx?id=0"));
