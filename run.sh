@@ -119,7 +119,10 @@ case "${1:-}" in
     (cd 001_welrevanTALDAFEN/src && { git ls-files -co --exclude-standard .; echo bin; } | tar -cf - -T -) | tar -xf - -C "$RUN/test-site"
     sed -i 's/database=taldafen;/database=taldafen_test;/' "$RUN/test-site/web.config"
     start_site "$RUN/test-site" "$TEST_PORT" test
-    SITE_URL="http://127.0.0.1:$TEST_PORT" SITE_DIR="$RUN/test-site" dotnet test tests/welrevan.Tests/welrevan.Tests.csproj
+    status=0
+    SITE_URL="http://127.0.0.1:$TEST_PORT" SITE_DIR="$RUN/test-site" dotnet test tests/welrevan.Tests/welrevan.Tests.csproj | tee "$RUN/test.log" || status=$?
+    sed -n 's/.*Failed: *\([0-9]*\), Passed: *\([0-9]*\).*/\2 passed, \1 failed/p' "$RUN/test.log" | tail -1
+    exit $status
     ;;
   *)
     echo "usage: ./run.sh start|test" >&2

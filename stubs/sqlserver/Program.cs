@@ -192,7 +192,7 @@ class Session
         if (cch > 0) database = Encoding.Unicode.GetString(msg, ib, cch * 2);
         try
         {
-            db = new NpgsqlConnection(new NpgsqlConnectionStringBuilder(pgconn) { Database = database.ToLowerInvariant() }.ConnectionString);
+            db = new NpgsqlConnection(new NpgsqlConnectionStringBuilder(pgconn) { Database = database.ToLowerInvariant(), Pooling = false }.ConnectionString);
             db.Open();
             Schema.Prepare(db);
         }

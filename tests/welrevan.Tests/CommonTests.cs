@@ -107,6 +107,7 @@ namespace welrevan.Tests
         [Fact]
         public void WuliuWebConfigPageSetsConfigXml()
         {
+            Site.Db();
             string file = Site.File("App_Data/wuliu.xml"), saved = File.ReadAllText(file);
             try
             {

@@ -13,6 +13,7 @@ namespace welrevan.Tests
         [Fact]
         public void HomeProductAndCategoryPagesLinkTogether()
         {
+            Site.Db();
             Assert.Contains("<h1>首页</h1>", Site.Get(front + "xinyaindex.aspx"));
             int sort = AdminTests.Add("psort", "title", "灯具", "shorttitle", "灯具", "fromurl", "http://demo.example/");
             int product = AdminTests.Add("p", "title", "台灯", "shorttitle", "台灯", "sort_id", sort.ToString(), "price", "10", "thumpic", "/a_s.jpg|/a.jpg|/a_z.jpg,/b_s.jpg|/b.jpg|/b_z.jpg");
