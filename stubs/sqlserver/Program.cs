@@ -318,20 +318,22 @@ class Session
     void Batch(string sql, List<(string, object)> parms, bool rpc)
     {
         var statements = Sql.Split(sql);
+        parms ??= new List<(string, object)>();
+        int done = rpc ? 0xFF : 0xFD;//过程里的语句以 DONEINPROC 结束
         for (int i = 0; i < statements.Count; i++)
         {
             bool more = i < statements.Count - 1;
             string text = Sql.Translate(statements[i]);
-            if (Environment.GetEnvironmentVariable("SQLSERVER_LOG") == "1") Console.WriteLine(text + " -- " + string.Join(", ", (parms ?? new()).Select(p => p.Item1 + "=" + p.Item2)));
+            if (Environment.GetEnvironmentVariable("SQLSERVER_LOG") == "1") Console.WriteLine(text + " -- " + string.Join(", ", parms.Select(p => p.Item1 + "=" + p.Item2)));
             try
             {
                 if (Regex.IsMatch(text, @"^\s*set\s+(?!search_path)\w+\s+(on|off|\d+)\s*$", RegexOptions.IgnoreCase))
                 {
-                    Done(rpc ? 0xFF : 0xFD, 0, 0, more || rpc);
+                    Done(done, 0, 0, more || rpc);
                     continue;
                 }
                 using var cmd = new NpgsqlCommand(text, db);
-                foreach (var (name, value) in parms ?? new List<(string, object)>())
+                foreach (var (name, value) in parms)
                 {
                     var prm = new NpgsqlParameter(name.TrimStart('@'), value is NullText ? DBNull.Value : value);
                     if (value is NullText || value is string) prm.NpgsqlDbType = NpgsqlDbType.Text;
@@ -345,15 +347,15 @@ class Session
                     while (reader.Read()) { Row(reader); count++; }
                 }
                 else count = Math.Max(0, reader.RecordsAffected);
-                Done(rpc ? 0xFF : 0xFD, 0x10, count, more || rpc);
+                Done(done, 0x10, count, more || rpc);
             }
             catch (PostgresException ex)
             {
                 Error(ex.MessageText);
-                Done(rpc ? 0xFF : 0xFD, 0x02, 0, more || rpc);
+                Done(done, 0x02, 0, more || rpc);
             }
         }
-        if (statements.Count == 0) Done(rpc ? 0xFF : 0xFD, 0, 0, rpc);
+        if (statements.Count == 0) Done(done, 0, 0, rpc);
         if (rpc)
         {
             U8(0x79); U32(0);

@@ -32,9 +32,8 @@ namespace welrevan.Common
         /// </summary>
         public static string Encrypt(string s, string key)
         {
-            using (DES des = DES.Create())
+            using (DES des = create(key))
             {
-                des.Key = des.IV = Encoding.ASCII.GetBytes(Md5(key).Substring(0, 8));
                 byte[] input = Encoding.UTF8.GetBytes(s ?? "");
                 byte[] output = des.CreateEncryptor().TransformFinalBlock(input, 0, input.Length);
                 return BitConverter.ToString(output).Replace("-", "");
@@ -54,16 +53,22 @@ namespace welrevan.Common
                 byte[] input = new byte[s.Length / 2];
                 for (int i = 0; i < input.Length; i++)
                     input[i] = Convert.ToByte(s.Substring(i * 2, 2), 16);
-                using (DES des = DES.Create())
-                {
-                    des.Key = des.IV = Encoding.ASCII.GetBytes(Md5(key).Substring(0, 8));
+                using (DES des = create(key))
                     return Encoding.UTF8.GetString(des.CreateDecryptor().TransformFinalBlock(input, 0, input.Length));
-                }
             }
             catch (Exception)
             {
                 return s;
             }
+        }
+        /// <summary>
+        /// 密钥和向量都取key的MD5前8位的DES
+        /// </summary>
+        private static DES create(string key)
+        {
+            DES des = DES.Create();
+            des.Key = des.IV = Encoding.ASCII.GetBytes(Md5(key).Substring(0, 8));
+            return des;
         }
         /// <summary>
         /// 32位小写MD5

@@ -35,8 +35,9 @@ namespace welrevan.Common
         {
             for (string f = folder; f != null; f = f == format.realpath ? null : VirtualPathUtility.GetDirectory(f.TrimEnd('/')))
             {
-                if (!File.Exists(fileOf(f))) continue;
-                XmlDocument doc = load(fileOf(f));
+                string file = fileOf(f);
+                if (!File.Exists(file)) continue;
+                XmlDocument doc = load(file);
                 XmlElement node = (XmlElement)doc.SelectSingleNode("/configuration/connectionStrings/add[@name='" + name + "']");
                 if (node != null) return node.GetAttribute("connectionString");
                 node = (XmlElement)doc.SelectSingleNode("/configuration/appSettings/add[@key='" + name + "']");

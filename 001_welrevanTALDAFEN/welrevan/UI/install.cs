@@ -3,7 +3,6 @@ using System.IO;
 using System.Text.RegularExpressions;
 using System.Web;
 using welrevan.Common;
-using welrevan.Data;
 
 namespace welrevan.UI
 {
@@ -24,10 +23,7 @@ namespace welrevan.UI
             if (string.IsNullOrEmpty(optype)) optype = "index";
             if (optype == "createtable")
             {
-                string connstr = new webconfig("/").GetConnectionString("connstr");
-                if (!connstr.Contains("server") && !connstr.Contains("database"))
-                    connstr = HttpContext.Current.Server.MapPath(connstr);
-                return new linkData(connstr).reDataBase(iofso.utils.ReadFile(HttpContext.Current.Server.MapPath(format.realpath + "App_Data/taldafen.sql"), "utf-8"));
+                return new utils().ld.reDataBase(iofso.utils.ReadFile(HttpContext.Current.Server.MapPath(format.realpath + "App_Data/taldafen.sql"), "utf-8"));
             }
             string file = templatesFolder + optype + ".htm.aspx";
             if (!Regex.IsMatch(optype, "^[a-z0-9]+$") || !File.Exists(file)) return null;

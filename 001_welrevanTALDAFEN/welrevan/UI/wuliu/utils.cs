@@ -17,7 +17,7 @@ namespace welrevan.UI.wuliu
             string where = " where ishide='0'";
             if (s != "") where += " and (chufa like @p0 or zhida like @p0 or zhouzhuan like @p0 or gongsi like @p0 or content like @p0)";
             string link = "utils.aspx?optype=index&s=" + HttpUtility.UrlEncode(s) + "&page=currentpage";
-            string pager = s != "" ? sepPage("info", where, 15, page, link, "id desc", "%" + s + "%") : sepPage("info", where, 15, page, link, "id desc");
+            string pager = sepPage("info", where, 15, page, link, "id desc", s != "" ? new object[] { "%" + s + "%" } : new object[0]);
             string html = "";
             foreach (DataRow dr in ds.Tables[0].Rows)
                 html += "<tr><td><a href=\"utils.aspx?optype=details&id=" + dr["id"] + "\">" + HttpUtility.HtmlEncode(dr["chufa"] + "→" + dr["zhida"]) + "</a></td><td>"
