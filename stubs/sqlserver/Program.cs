@@ -325,6 +325,7 @@ class Session
             bool more = i < statements.Count - 1;
             string text = Sql.Translate(statements[i]);
             if (Environment.GetEnvironmentVariable("SQLSERVER_LOG") == "1") Console.WriteLine(text + " -- " + string.Join(", ", parms.Select(p => p.Item1 + "=" + p.Item2)));
+        retry:
             try
             {
                 if (Regex.IsMatch(text, @"^\s*set\s+(?!search_path)\w+\s+(on|off|\d+)\s*$", RegexOptions.IgnoreCase))
@@ -351,6 +352,13 @@ class Session
             }
             catch (PostgresException ex)
             {
+                //与整数列比较或存入整数列的空字符串 '' 按 SQL Server 的做法当作 0,PostgreSQL 报出它的位置
+                int at = ex.Position - 1;
+                if (ex.SqlState == "22P02" && Regex.IsMatch(ex.MessageText, @"type (smallint|integer|bigint): """"$") && at >= 0 && Regex.IsMatch(text[at..], @"^''(?!')"))
+                {
+                    text = text[..at] + "0" + text[(at + 2)..];
+                    goto retry;
+                }
                 Error(ex.MessageText);
                 Done(done, 0x02, 0, more || rpc);
             }

@@ -39,6 +39,20 @@ namespace welrevan.Tests
         }
 
         [Fact]
+        public void TopCategoriesListWithEmptyIdAndEmptyNumbersAreZero()
+        {
+            foreach (string url in new[] { "psort", "nsort" })
+            {
+                string name = "顶级" + Guid.NewGuid().ToString("N").Substring(0, 6);
+                int id = Add(url, "title", name, "shorttitle", name, url == "psort" ? "fatherid" : "nfatherid", "0", "ordernum", "");
+                Assert.Equal("0", Site.Value("select ordernum from [" + url + "] where id=" + id));
+                Assert.Contains(name, Site.Get(admin + "utils.aspx?optype=showcontent&url=" + url + "&id=&page=1"));
+            }
+            foreach (Match image in Regex.Matches(Site.Get(admin + "utils.aspx?optype=showedit&url=p"), "src=\"(/images/[^\"]+)\""))
+                Assert.Equal(200, (int)Site.Send(image.Groups[1].Value).StatusCode);
+        }
+
+        [Fact]
         public void AdminListPagesByFifteenAndLinksReachTheList()
         {
             int sort = Add("psort", "title", "翻页", "shorttitle", "翻页", "fatherid", "0");

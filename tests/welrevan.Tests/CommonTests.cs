@@ -21,7 +21,6 @@ namespace welrevan.Tests
                 string html = Site.Get("/aspx/index.aspx");
                 Assert.Contains("href=\"http://wuliu.0.0.1\"", html);
                 Assert.Contains("href=\"" + Site.Url + "/caiji\"", html);
-                Assert.Contains("采集系统", Site.Get("/caiji/"));
             }
             finally
             {

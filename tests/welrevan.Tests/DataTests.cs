@@ -60,6 +60,17 @@ namespace welrevan.Tests
         }
 
         [Fact]
+        public void EmptyStringIsZeroForIntColumnsOnly()
+        {
+            var ld = Site.Db();
+            Assert.Equal("OK", ld.Operate(CommandType.Text, "insert into [place](title,ordernum) values('','')", null));
+            Assert.Equal("0", Site.Value("select ordernum from [place] where id=(select max(id) from [place])"));
+            Assert.Equal("", Site.Value("select title from [place] where id=(select max(id) from [place])"));
+            Assert.NotEqual("0", Site.Value("select count(0) from [place] where ordernum=''"));
+            Assert.NotEqual("OK", ld.Operate(CommandType.Text, "insert into [place](title,ordernum) values('x','''1')", null));
+        }
+
+        [Fact]
         public void BatchRunsEveryStatementAndReturnsTheError()
         {
             var ld = Site.Db();

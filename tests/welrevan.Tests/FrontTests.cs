@@ -32,7 +32,7 @@ namespace welrevan.Tests
         [Fact]
         public void NewsCategoryListsNewsAndNewsCountsHits()
         {
-            int sort = AdminTests.Add("nsort", "title", "动态", "shorttitle", "动态", "template", "nlist.htm.aspx");
+            int sort = AdminTests.Add("nsort", "title", "动态", "shorttitle", "动态", "template", "");
             int news = AdminTests.Add("n", "title", "开业", "shorttitle", "开业", "nsort_id", "1," + sort, "content", "<p>正文</p>");
             Assert.Contains("<li><a href=\"n" + news + ".aspx\">开业</a></li>", Site.Get(front + "nsort" + sort + ".aspx"));
             string first = Site.Get(front + "n" + news + ".aspx");
@@ -41,6 +41,19 @@ namespace welrevan.Tests
             Assert.Contains("<span class=\"hit\">2</span>", Site.Get(front + "n" + news + ".aspx"));
             int notice = AdminTests.Add("common", "title", "公告", "shorttitle", "公告", "content", "<b>通知</b>");
             Assert.Contains("<b>通知</b>", Site.Get(front + "common" + notice + ".aspx"));
+        }
+
+        [Fact]
+        public void SiteRootAndPartEntriesSendTheBrowserToTheirPages()
+        {
+            Site.Db();
+            foreach (string entry in new[] { "/", "/caiji/", "/user/", "/wuliu/", "/xinya/", "/count/", "/install/" })
+            {
+                var response = Site.Send(entry);
+                Assert.Equal(System.Net.HttpStatusCode.Found, response.StatusCode);
+                Assert.Equal(System.Net.HttpStatusCode.OK, Site.Send(response.Headers.Location.OriginalString).StatusCode);
+            }
+            Assert.Equal("/aspx/index.aspx", Site.Send("/").Headers.Location.OriginalString);
         }
     }
 }

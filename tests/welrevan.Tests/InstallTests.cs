@@ -45,6 +45,26 @@ namespace welrevan.Tests
         }
 
         [Fact]
+        public void ForwardedHostsAreServedFromTheirTargetFolders()
+        {
+            string webconfig = File.ReadAllText(Site.File("web.config"));
+            try
+            {
+                var ld = Site.Db();
+                File.WriteAllText(Site.File("web.config"), webconfig.Replace("name=\"isencrypt\" connectionString=\"0\"", "name=\"isencrypt\" connectionString=\"1\""));
+                Assert.Equal("OK", Site.Post(page + "?optype=settran&ac=c", "hosttran", "xinya|xinya/aspx", "edittype", "add"));
+                Assert.Contains("<h1>首页</h1>", Site.Send("/", null, null, "xinya.example.com").Content.ReadAsStringAsync().Result);
+                ld.Operate(System.Data.CommandType.Text, "insert into [sort](title,url) values('转发','http://soft.example/b.zip')", null);
+                string count = Site.Send("/utils.aspx?optype=count&id=" + Site.Value("select max(id) from [sort]"), null, "http://client.example/", "down.example.com").Content.ReadAsStringAsync().Result;
+                Assert.StartsWith("document.writeln('&nbsp;&nbsp;<a href=\"http://soft.example/b.zip\"", count);
+            }
+            finally
+            {
+                File.WriteAllText(Site.File("web.config"), webconfig);
+            }
+        }
+
+        [Fact]
         public void SetTranChecksFormatDuplicatesAndEncrypts()
         {
             string webconfig = File.ReadAllText(Site.File("web.config"));

@@ -18,14 +18,18 @@ namespace welrevan.Tests
             string mark = "线路" + Guid.NewGuid().ToString("N").Substring(0, 6);
             for (int i = 0; i < 16; i++)
                 Assert.StartsWith("OK", Site.Post(wuliu + "?optype=add", "chufa", "临沂", "zhida", "杭州 " + mark, "gongsi", "公司" + i, "content", "说明"));
-            Assert.False(Site.Post(wuliu + "?optype=add", "chufa", "临沂", "zhida", "", "gongsi", "x", "content", "y").StartsWith("OK"));
+            string rows = Site.Value("select count(id) from [info]");
+            Assert.StartsWith("提交表单错误<!--", Site.Post(wuliu + "?optype=add", "chufa", "临沂", "zhida", "", "gongsi", "x", "content", "y"));
+            Assert.Equal(rows, Site.Value("select count(id) from [info]"));
             string s = System.Web.HttpUtility.UrlEncode(mark);
             string first = Site.Get(wuliu + "?optype=index&s=" + s);
             Assert.Contains("共16条 1/2页", first);
             Assert.Contains("href=\"utils.aspx?optype=index&s=" + s + "&page=2\"", first);
             Assert.Contains("<td>公司0</td>", Site.Get(wuliu + "?optype=index&s=" + s + "&page=2"));
             string id = Site.Value("select max(id) from [info]");
-            Assert.Contains("<p>公司:公司15</p>", Site.Get(wuliu + "?optype=details&id=" + id));
+            string details = Site.Get(wuliu + "?optype=details&id=" + id);
+            Assert.Contains("<p>公司:公司15</p>", details);
+            Assert.Contains("name=\"s\" value=\"\"", details);
             Assert.Contains("optype=place", Site.Get(wuliu + "?optype=right"));
         }
 

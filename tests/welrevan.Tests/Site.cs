@@ -20,10 +20,11 @@ namespace welrevan.Tests
         public static readonly string Dir = Environment.GetEnvironmentVariable("SITE_DIR") ?? "../../../../../.run/test-site";
         static readonly HttpClient client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { Timeout = TimeSpan.FromMinutes(3) };
 
-        public static HttpResponseMessage Send(string path, HttpContent content = null, string referer = null)
+        public static HttpResponseMessage Send(string path, HttpContent content = null, string referer = null, string host = null)
         {
             var request = new HttpRequestMessage(content == null ? HttpMethod.Get : HttpMethod.Post, Url + path) { Content = content };
             if (referer != null) request.Headers.Referrer = new Uri(referer);
+            if (host != null) request.Headers.Host = host;
             return client.SendAsync(request).Result;
         }
         public static string Get(string path, string referer = null)

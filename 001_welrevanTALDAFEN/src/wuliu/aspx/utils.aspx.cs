@@ -95,7 +95,7 @@ namespace welrevan._TALDAFEN.wuliu.aspx
                          else str = "提交表单错误";
                      }
                      strsql += "'0')";
-                     str = classinstance.ld.Operate(CommandType.Text, strsql, null);
+                     if (str != "提交表单错误") str = classinstance.ld.Operate(CommandType.Text, strsql, null);
                  }
                  else
                  {

@@ -127,7 +127,7 @@ namespace welrevan._TALDAFEN.xinya.aspx
                         config["title"] = dic["title"];
                         config["keywords"] = dic["keywords"];
                         config["description"] = dic["description"];
-                        config["template"] = dic["template"];
+                        config["template"] = dic["template"] == "" ? "nlist.htm.aspx" : dic["template"];
                         config["currentpath"] += "<td>" + dic["shorttitle"] + "</a></td></tr></table>";
                     }
                     else if (url == "n")//如果是新闻正文

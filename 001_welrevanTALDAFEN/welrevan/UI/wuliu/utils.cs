@@ -27,10 +27,11 @@ namespace welrevan.UI.wuliu
             dicConfig["page"] = pager;
         }
         /// <summary>
-        /// 线路的各字段放入dicConfig
+        /// 线路的各字段放入dicConfig,搜索框s为空
         /// </summary>
         public void details(string id)
         {
+            dicConfig["s"] = "";
             int n;
             int.TryParse(id, out n);
             foreach (var item in dicColNameRows("select * from [info] where id=@p0", n))
