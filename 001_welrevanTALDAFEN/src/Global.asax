@@ -28,8 +28,8 @@
             if (path == "/")
             {
                 path = target + "/";
-                for (int i = 0; i < entry.GetLength(0) && path == target + "/"; i++)
-                    if (entry[i, 1].StartsWith(path)) path = entry[i, 1];
+                for (int i = 0; i < entry.GetLength(0); i++)
+                    if (entry[i, 1].StartsWith(target + "/")) { path = entry[i, 1]; break; }
                 if (path.LastIndexOf('/') > target.Length) { redirect(path.Substring(target.Length)); return; }
             }
             else path = target + path;
