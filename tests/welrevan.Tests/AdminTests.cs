@@ -30,8 +30,8 @@ namespace welrevan.Tests
                 Assert.Contains("name=\"shorttitle\"", Site.Get(admin + "utils.aspx?optype=showedit&url=" + url));
                 int id = Add(url, "title", name, "shorttitle", name, "ordernum", "-1", url == "n" ? "nsort_id" : "ishide", "0");
                 Assert.Contains("value=\"" + name + "\"", Site.Get(admin + "utils.aspx?optype=showedit&url=" + url + "&id=" + id));
-                Assert.Equal("OK", Site.Post(admin + "submit/" + url + "/" + id + ".aspx", "shorttitle", name + "改", "title", name + "改"));
-                Assert.Contains(name + "改", Site.Get(admin + "utils.aspx?optype=showcontent&url=" + url));
+                Assert.Equal("OK", Site.Post(admin + "submit/" + url + "/" + id + ".aspx", "shorttitle", name + "<改>", "title", name + "<改>"));
+                Assert.Contains(name + "&lt;改&gt;", Site.Get(admin + "utils.aspx?optype=showcontent&url=" + url));
                 Assert.Contains("id=\"" + url + id + "del\"", Site.Get(admin + "utils.aspx?optype=showcontent&url=" + url));
                 Assert.Equal("OK", Site.Get(admin + "utils.aspx?optype=del&url=" + url + "&id=" + id));
                 Assert.DoesNotContain(name, Site.Get(admin + "utils.aspx?optype=showcontent&url=" + url));
@@ -62,6 +62,7 @@ namespace welrevan.Tests
             Assert.Contains("<a href=\"psort" + sort + "-2.aspx\">2</a>", first);
             Assert.Equal(1, Regex.Matches(Site.Get(admin + "utils.aspx?optype=showcontent&url=psort&id=" + sort + "&page=2"), "<td>翻页</td>").Count);
             Assert.Contains("var url='psort';var urlTemp='" + sort + "-';var page=2;", Site.Get(admin + "psort" + sort + "-2.aspx"));
+            Assert.Contains("var urlTemp='it\\u0027s-';var page=1;", Site.Get(admin + "list.aspx?url=psort&id=it's&page=x"));
             Assert.Contains("<a href=\"psort" + sort + "-1.aspx\">翻页</a>", Site.Get(admin + "utils.aspx?optype=showcontent&url=psort"));
         }
 
@@ -94,9 +95,16 @@ namespace welrevan.Tests
             int top = Add("nsort", "title", "顶级", "shorttitle", "顶级", "nfatherid", "0");
             int child = Add("nsort", "title", "下级", "shorttitle", "下级", "nfatherid", top.ToString());
             int news = Add("n", "title", "路径", "shorttitle", "路径", "nsort_id", child.ToString());
+            Add("n", "title", "其他", "shorttitle", "其他", "nsort_id", top.ToString());
             string html = Site.Get("/xinya/admin/aspx/updatetable.aspx");
             Assert.Contains("<option value=\"" + child + "\">", html);
-            Assert.Contains("OK", Site.PostBack("/xinya/admin/aspx/updatetable.aspx", html, "ddlUp", child.ToString(), "Button1", "改为完整分类路径"));
+            string result = Site.PostBack("/xinya/admin/aspx/updatetable.aspx", html, "ddlUp", child.ToString(), "Button1", "改为完整分类路径");
+            Assert.StartsWith("OK", result);
+            Assert.Equal(top + "," + child, Site.Value("select nsort_id from [news] where id=" + news));
+            //回发后每个值只列一次;已是完整路径的值再改一次不变
+            Assert.Single(Regex.Matches(result, "value=\"" + top + "\">"));
+            html = Site.Get("/xinya/admin/aspx/updatetable.aspx");
+            Assert.StartsWith("OK", Site.PostBack("/xinya/admin/aspx/updatetable.aspx", html, "ddlUp", top + "," + child, "Button1", "改为完整分类路径"));
             Assert.Equal(top + "," + child, Site.Value("select nsort_id from [news] where id=" + news));
         }
     }

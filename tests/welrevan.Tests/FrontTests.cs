@@ -16,13 +16,13 @@ namespace welrevan.Tests
             Site.Db();
             Assert.Contains("<h1>首页</h1>", Site.Get(front + "xinyaindex.aspx"));
             int sort = AdminTests.Add("psort", "title", "灯具", "shorttitle", "灯具", "fromurl", "http://demo.example/");
-            int product = AdminTests.Add("p", "title", "台灯", "shorttitle", "台灯", "sort_id", sort.ToString(), "price", "10", "thumpic", "/a_s.jpg|/a.jpg|/a_z.jpg,/b_s.jpg|/b.jpg|/b_z.jpg");
+            int product = AdminTests.Add("p", "title", "台灯", "shorttitle", "台灯", "sort_id", sort.ToString(), "price", "10.5", "thumpic", "/a_s.jpg|/a.jpg|/a_z.jpg,/b_s.jpg|/b.jpg|/b_z.jpg");
             string list = Site.Get(front + "psort" + sort + ".aspx");
             Assert.Contains("<li><a href=\"p" + product + ".aspx\">台灯</a></li>", list);
             Assert.Contains("id=\"demopsort" + sort + "\"", list);
             string page = Site.Get(front + "p" + product + ".aspx");
             Assert.Contains("arrPic.push({ smallPic: \"/b_s.jpg\", originPic: \"/b.jpg\",zoomPic: \"/b_z.jpg\" });", page);
-            Assert.Contains("￥15</font>", page);
+            Assert.Contains("￥15.75</font>", page);
             Assert.Contains("<span id=\"ip\"></span>", page);
             Assert.Equal("http://demo.example/", Site.Get(front + "xinyaindex.aspx?url=demo&table=psort&id=" + sort));
             Assert.Equal("错误的id", Site.Get(front + "xinyaindex.aspx?url=demo&table=psort&id=99999"));

@@ -35,6 +35,13 @@ namespace welrevan.Tests
                 string locked = Site.Get(page);
                 Assert.Contains("<div class=\"inner\">!!!本系统已经安装过", locked);
                 Assert.Equal(locked, Site.Get(page + "?optype=createtable"));
+                //安装以后,改设置的各步也只回锁定页面,文件不变
+                string installed = File.ReadAllText(Site.File("web.config"));
+                Assert.Equal(locked, Site.Post(page + "?optype=webconfig&edittype=all&ac=c", "connstr", "server=changed"));
+                Assert.Equal(locked, Site.Post(page + "?optype=config", "webtitle", "再改"));
+                Assert.Equal(locked, Site.Post(page + "?optype=settran&ac=c", "hosttran", "news|xinya/aspx", "edittype", "add"));
+                Assert.Equal(installed, File.ReadAllText(Site.File("web.config")));
+                Assert.Contains("<webtitle>新网站</webtitle>", File.ReadAllText(Site.File("App_Data/xinya.xml")));
             }
             finally
             {
@@ -56,7 +63,7 @@ namespace welrevan.Tests
                 Assert.Contains("<h1>首页</h1>", Site.Send("/", null, null, "xinya.example.com").Content.ReadAsStringAsync().Result);
                 ld.Operate(System.Data.CommandType.Text, "insert into [sort](title,url) values('转发','http://soft.example/b.zip')", null);
                 string count = Site.Send("/utils.aspx?optype=count&id=" + Site.Value("select max(id) from [sort]"), null, "http://client.example/", "down.example.com").Content.ReadAsStringAsync().Result;
-                Assert.StartsWith("document.writeln('&nbsp;&nbsp;<a href=\"http://soft.example/b.zip\"", count);
+                Assert.StartsWith(@"document.writeln('&nbsp;&nbsp;\u003ca href=\""http://soft.example/b.zip\""", count);
             }
             finally
             {

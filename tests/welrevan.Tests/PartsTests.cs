@@ -39,14 +39,15 @@ namespace welrevan.Tests
             var ld = Site.Db();
             ld.Operate(System.Data.CommandType.Text, "insert into [place](title,ordernum) values('兰山',-5)", null);
             Assert.Contains("|兰山", Site.Get(wuliu + "?optype=place"));
-            Assert.StartsWith("OK", Site.Post(wuliu + "?optype=add", "chufa", "临沂", "zhida", "杭州 温州", "gongsi", "x", "content", "y"));
+            Assert.StartsWith("OK", Site.Post(wuliu + "?optype=add", "chufa", "临沂", "zhida", "杭州 苏州 温州", "gongsi", "x", "content", "y"));
             Assert.StartsWith("OK<br>", Site.Get(wuliu + "?optype=edittable"));
             Assert.Equal(",,", Site.Value("select place_id from [info] where id=(select max(id) from [info])"));
             Assert.StartsWith("写入成功", Site.Get(wuliu + "?optype=insertautocomplete"));
             Assert.Equal("WENZHOU,WZ", Site.Value("select pinyin from [autocomplete] where title='温州'"));
             Assert.True(int.Parse(Site.Value("select counts from [autocomplete] where title='杭州'")) > 1);
-            string count = Site.Value("select count(id) from [info] where zhida like '%杭州%'");
-            Assert.Contains("杭州共有<a href=", Site.Get(wuliu + "?optype=outsearch"));
+            //访客的地址 127.0.0.1 在 IP 库里是苏州
+            string count = Site.Value("select count(id) from [info] where zhida like '%苏州%'");
+            Assert.Contains("苏州共有<a href=", Site.Get(wuliu + "?optype=outsearch"));
             Assert.Contains(">" + count + "家物流</a>", Site.Get(wuliu + "?optype=outsearch"));
         }
 
@@ -54,18 +55,18 @@ namespace welrevan.Tests
         public void CountInstallsCountsAndMessages()
         {
             var ld = Site.Db();
-            ld.Operate(System.Data.CommandType.Text, "insert into [sort](title,url) values(@p0,@p1)", null, "It's 1.0", "http://soft.example/a.zip");
+            ld.Operate(System.Data.CommandType.Text, "insert into [sort](title,url) values(@p0,@p1)", null, @"It's C:\soft", "http://soft.example/a.zip");
             string id = Site.Value("select max(id) from [sort]");
             string page = "/count/countclient/utils.aspx?id=" + id + "&optype=";
             Site.Get(page + "install", "http://client.example/a");
             Site.Get(page + "install", "http://client.example/a");
             Assert.Equal("2", Site.Value("select counts from [sort] where id=" + id));
             Assert.Equal("2", Site.Value("select count(0) from [installinfo] where ip='127.0.0.1' and host='http://client.example/a' and sort_id=" + id));
-            Assert.Equal("document.writeln('&nbsp;&nbsp;<a href=\"http://soft.example/a.zip\" target=\"_blank\">It\\'s 1.0</a> 已下载 <b>2</b> 次');", Site.Get(page + "count", "http://client.example/a"));
+            Assert.Equal(@"document.writeln('&nbsp;&nbsp;\u003ca href=\""http://soft.example/a.zip\"" target=\""_blank\""\u003eIt\u0027s C:\\soft\u003c/a\u003e 已下载 \u003cb\u003e2\u003c/b\u003e 次');", Site.Get(page + "count", "http://client.example/a"));
             Assert.Equal("1", Site.Value("select count(0) from [countinfo] where sort_id=" + id));
-            string message = Site.Get(page + "message", "http://client.example");
+            string message = Site.Get(page + "message", "http://client.example/it's");
             Assert.Contains("感谢您安装本软件", message);
-            Assert.EndsWith("window.location.href = \"http://client.example//install\";}',5000);", message);
+            Assert.EndsWith(@"window.location.href = ""http://client.example/it\\u0027s/install"";}',5000);", message);
             Assert.Equal(HttpStatusCode.Found, Site.Send(page + "count").StatusCode);
         }
 

@@ -37,16 +37,16 @@ namespace welrevan._TALDAFEN.aspx
                     }
                     else if (id == "1") 
                     {
-                        if(result.Contains("市")) result = result.Substring(result.IndexOf("市") - 2, 2);
-                        else if (result.Contains("区")) result = result.Substring(result.IndexOf("区") - 2, 2);
-                        else if (result.Contains("县")) result = result.Substring(result.IndexOf("县") - 2, 2);
+                        if(result.IndexOf("市") >= 2) result = result.Substring(result.IndexOf("市") - 2, 2);
+                        else if (result.IndexOf("区") >= 2) result = result.Substring(result.IndexOf("区") - 2, 2);
+                        else if (result.IndexOf("县") >= 2) result = result.Substring(result.IndexOf("县") - 2, 2);
                         else if (result.Contains("省")) result = result.Substring(0, 2); else result = "临沂";
                     }
                     else if (id == "2") 
                     {
-                        if(result.Contains("区")) result = result.Substring(result.IndexOf("区") - 2, 2);
-                        else if(result.Contains("县")) result = result.Substring(result.IndexOf("县") - 2, 2);
-                        else if(result.Contains("市")) result = result.Substring(result.IndexOf("市") - 2, 2);
+                        if(result.IndexOf("区") >= 2) result = result.Substring(result.IndexOf("区") - 2, 2);
+                        else if(result.IndexOf("县") >= 2) result = result.Substring(result.IndexOf("县") - 2, 2);
+                        else if(result.IndexOf("市") >= 2) result = result.Substring(result.IndexOf("市") - 2, 2);
                         else if (result.Contains("省")) result = result.Substring(0, 2); else result = "兰山";
                     }
                 }

@@ -12,6 +12,7 @@ namespace welrevan._TALDAFEN.indexaspx
         protected void Page_Load(object sender, EventArgs e)
         {
             int count = Request.Files.Count;
+            if (count == 0) return;//没有上传文件
             HttpPostedFile uploadFile = Request.Files[0];
             string img = "";
             string uploadpath =Request.Form["uploadpath"]!=null?Request.Form["uploadpath"].ToString().Trim():"";

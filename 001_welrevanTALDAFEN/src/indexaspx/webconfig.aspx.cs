@@ -85,7 +85,7 @@ namespace welrevan._TALDAFEN.indexaspx
         private string[] arrkeys(string ac)
         {
             hasXG = false;
-            string res = @"isencryptencryptstringishosttran";//不能修改的值
+            string res = @",isencrypt,encryptstring,ishosttran,";//直接保存、不加密的值,整个关键字相同才算
             ArrayList arr = new ArrayList();//存放可以修改配置项
             string[] keys = Request.Form.AllKeys;
             if (keys != null)
@@ -93,7 +93,7 @@ namespace welrevan._TALDAFEN.indexaspx
                 for (int i = 0; i < keys.Length; i++)
                 {
                     string str = keys[i].Trim();
-                    if (res.Contains(str))
+                    if (res.Contains("," + str + ","))
                     {
                         if (ac == "c")
                             wc.ModifyConnectionString(keys[i], Request.Form[str].ToString().Trim().Replace("\"", "'"));

@@ -47,7 +47,8 @@ namespace welrevan._TALDAFEN.count.countclient
                     mark = iofso.utils.ReadFile(Server.MapPath("/count/templates/default/template/" + type + ".htm.aspx"), "utf-8");
                     mark = mark.Replace("\r\n", "");
                     mark = document(mark);
-                    string url = host;
+                    //网址在双引号字符串里,这个字符串又在setTimeout的单引号字符串里,所以编码两次
+                    string url = HttpUtility.JavaScriptStringEncode(HttpUtility.JavaScriptStringEncode(host));
                     mark = mark +
                         "setTimeout('new function(){window.location.href = \"" + url + "/install\";}',5000);";
                     done(mark);
@@ -65,7 +66,7 @@ namespace welrevan._TALDAFEN.count.countclient
         }
         private string document(string instr)
         {
-            instr = instr.Replace("'", @"\'");
+            instr = HttpUtility.JavaScriptStringEncode(instr);
             return "document.writeln('&nbsp;&nbsp;" + instr + "');";
         }
         private void done(string str)

@@ -24,13 +24,14 @@ namespace welrevan._TALDAFEN.install.installaspx
             {
                 path = "/";
             }
-            if (optype == "laststep")//安装停止
+            bool locked = System.IO.File.Exists(Server.MapPath(includepath + "taldafen.com.aspx"));//已安装时每一步都只返回锁定页面
+            if (optype == "laststep" && !locked)//安装停止
             {
                 //完成安装程序,将文件生成到首页
                 done(welrevan.iofso.utils.WriteFile("请勿删除此文件!!!!!TALDAFEN.com系统已正确安装", Server.MapPath(includepath + "taldafen.com.aspx"), false, "utf-8"));
 
             }
-            else if (optype == "webconfig")//如果是创建webconfig文件，view.aspx页面
+            else if (optype == "webconfig" && !locked)//如果是创建webconfig文件，view.aspx页面
             {
 
                 wc = new Common.webconfig(path);
@@ -49,7 +50,7 @@ namespace welrevan._TALDAFEN.install.installaspx
                     done(editWebConfig(ac));
                 }
             }
-            else if (optype == "config")
+            else if (optype == "config" && !locked)
             {
                   wc = new Common.webconfig(path);
                   string config = Server.MapPath(wc.GetConnectionString("config"));//路径
@@ -66,7 +67,7 @@ namespace welrevan._TALDAFEN.install.installaspx
                     done(x.updateValue("/wildwolf", newXml));
                   }
             }
-            else if (optype == "settran")//如果是修改转发外部站点
+            else if (optype == "settran" && !locked)//如果是修改转发外部站点
             {
                 string hosttran = Request.Form["hosttran"].Trim();
                 if (hosttran == "" || hosttran.IndexOf("|") == -1 || hosttran.IndexOf("|") != hosttran.LastIndexOf("|"))
@@ -102,8 +103,7 @@ namespace welrevan._TALDAFEN.install.installaspx
                 {
                     if (isexit)
                     {
-                        hosttranlist = hosttranlist.Replace("," + hosttran, "");
-                        hosttranlist = hosttranlist.Replace(hosttran + ",", "");
+                        hosttranlist = string.Join(",", Array.FindAll(arrHostTran, item => item != hosttran));//只去掉这一项
                     }
                     else
                     {
@@ -124,7 +124,7 @@ namespace welrevan._TALDAFEN.install.installaspx
                 String wrong = "WRONG";
                 string LockTemplates = Server.MapPath(welrevan.Common.format.realpath + "templates/default/templates/");
                 string wrongString = "";
-                if (System.IO.File.Exists(Server.MapPath(includepath + "taldafen.com.aspx")))//如果此程序已经安装成功,则生成main.htm.aspx不必要
+                if (locked)//如果此程序已经安装成功,则生成main.htm.aspx不必要
                 {
                     wrong = welrevan.iofso.utils.ReadFile(LockTemplates + "lock.htm.aspx", "utf-8");
                     wrong = welrevan.iofso.utils.RegexString(wrong, @"---!!!\S+!!!---", "---!!!", "!!!---", LockTemplates);
@@ -192,7 +192,7 @@ namespace welrevan._TALDAFEN.install.installaspx
         private string[] arrkeys(string ac)
         {
             hasXG = false;//是否有需修改的项目
-            string runstring = "isencryptencryptstring";
+            string runstring = ",isencrypt,encryptstring,";//整个关键字相同才算
             ArrayList listkeys = new ArrayList();
             string[] keys = Request.Form.AllKeys;
             if (keys != null)
@@ -200,14 +200,14 @@ namespace welrevan._TALDAFEN.install.installaspx
                 for (int i = 0; i != keys.Length; i++)
                 {
                     string key = keys[i].Trim();
-                    if (runstring != "" && (runstring.Contains(key)))//关键字过滤
+                    if (runstring != "" && (runstring.Contains("," + key + ",")))//关键字过滤
                     {
                         if (ac == "c")
                             wc.ModifyConnectionString(keys[i], Request.Form[key].ToString().Trim().Replace("\"", "'"));
                         else if (ac == "a")
                             wc.ModifyAppSetting(keys[i], Request.Form[key].ToString().Trim().Replace("\"", "'"));
                         hasXG = true;
-                        runstring = runstring.Replace(key, "");//有效取代掉
+                        runstring = runstring.Replace("," + key + ",", ",");//有效取代掉
                     }
                     else
                         listkeys.Add(key);

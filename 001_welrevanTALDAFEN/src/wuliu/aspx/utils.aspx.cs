@@ -164,7 +164,6 @@ namespace welrevan._TALDAFEN.wuliu.aspx
             else if (optype == "outsearch")
             {
                 string ip = Request.UserHostAddress;
-                ip = "203.0.113.146";
                 welrevan.Common.webconfig myconfig = new welrevan.Common.webconfig("/");
                 string dbpath = Server.MapPath(myconfig.GetConnectionString("ipconfig")); //调用IP库
                 str = UI.ip.IpToAddress(dbpath, ip, "1");

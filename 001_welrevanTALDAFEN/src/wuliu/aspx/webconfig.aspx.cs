@@ -94,7 +94,7 @@ namespace welrevan._TALDAFEN.wuliu.aspx
 
 
             hasXG = false;//是否有需修改的项目
-            string runstring = "isencryptencryptstringishosttran";
+            string runstring = ",isencrypt,encryptstring,ishosttran,";//直接保存、不加密的值,整个关键字相同才算
             ArrayList listkeys = new ArrayList();
             string[] keys = Request.Form.AllKeys;
             if (keys != null)
@@ -102,7 +102,7 @@ namespace welrevan._TALDAFEN.wuliu.aspx
                 for (int i = 0; i != keys.Length; i++)
                 {
                     string key = keys[i].Trim();
-                    if (runstring.Contains(key))
+                    if (runstring.Contains("," + key + ","))
                     {
                         if (ac == "c")
                             wc.ModifyConnectionString(keys[i], Request.Form[key].ToString().Trim().Replace("\"", "'"));

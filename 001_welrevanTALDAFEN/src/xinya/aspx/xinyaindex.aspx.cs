@@ -88,7 +88,7 @@ namespace welrevan._TALDAFEN.xinya.aspx
                         string s = "";
                         string sname = dic["shorttitle"];
                         s += "产品名称:<font>" + sname + "</font><br/>";
-                        double spriceMarket = (dic["price"]=="")?0:Convert.ToInt32(dic["price"]) * 1.5;
+                        double spriceMarket = (dic["price"]=="")?0:Convert.ToDouble(dic["price"]) * 1.5;
                         s += "建议零售:<font>￥" + spriceMarket + "</font>/" + dic["per"] + "<br />";
                         s += "我的价格:<br />";
                         s += "至<span id=\"ip\"></span>:<br />";

@@ -24,10 +24,11 @@ namespace welrevan._TALDAFEN.user.xinya.userxinyaindex
                 string urlTemp = "";
                 if (Request.QueryString["id"] != null)
                 {
-                    urlTemp = Request.QueryString["id"] + "-";
+                    urlTemp = HttpUtility.JavaScriptStringEncode(Request.QueryString["id"]) + "-";
                 }
                 string page = "1";
-                if (Request.QueryString["page"] != null) page = Request.QueryString["page"];
+                int number;
+                if (int.TryParse(Request.QueryString["page"], out number)) page = number.ToString();//页码只取数字
                 this.url = "\r\nvar url='" + url + "';"
                                          + "var urlTemp='" + urlTemp + "';"
                                          + "var page=" + page + ";"

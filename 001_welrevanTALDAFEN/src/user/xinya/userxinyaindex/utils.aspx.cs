@@ -57,7 +57,7 @@ namespace welrevan._TALDAFEN.user.xinya.userxinyaindex
                             where=" where ishide='" + substr.Replace("'", "''") + "'";
                     }
                     sqlstr=ul.sepPage(TableName, where, 15, page, url + id_html + "currentpage" + ul.dicConfig["ext"], "ordernum");
-                    if (ul.ds != null)
+                    if (ul.ds != null && ul.ds.Tables[0].Rows.Count > 0)
                     {
                         DataTable dt = ul.ds.Tables[0];
                         if (dt.Rows.Count > 0)
@@ -81,14 +81,14 @@ namespace welrevan._TALDAFEN.user.xinya.userxinyaindex
                                     Dictionary<string, string> dic = ul.dicColNameRows(sqlselectid);
                                     sinfo += "<tr>";
                                     if (dic["id"] != null)
-                                        sinfo += "<td><a href=\"" + url + dt.Rows[i]["id"].ToString() + "-1" + ext + "\">" + dt.Rows[i]["shorttitle"].ToString().Trim() + "</a></td>";
-                                    else sinfo += "<td style='color:red;'>" + dt.Rows[i]["shorttitle"].ToString().Trim() + "</td>";
+                                        sinfo += "<td><a href=\"" + url + dt.Rows[i]["id"].ToString() + "-1" + ext + "\">" + HttpUtility.HtmlEncode(dt.Rows[i]["shorttitle"].ToString().Trim()) + "</a></td>";
+                                    else sinfo += "<td style='color:red;'>" + HttpUtility.HtmlEncode(dt.Rows[i]["shorttitle"].ToString().Trim()) + "</td>";
 
                                     if (dt.Rows[i]["fatherid"].ToString().Trim() != "0")
                                     {
                                         string sqlfather = "select shorttitle from [" + TableName + "] where id=" + dt.Rows[i]["fatherid"].ToString().Trim();
                                         Dictionary<string, string> dicsort = ul.dicColNameRows(sqlfather);
-                                        sinfo += "<td>" + dicsort["shorttitle"] + "</td>";
+                                        sinfo += "<td>" + HttpUtility.HtmlEncode(dicsort["shorttitle"]) + "</td>";
                                     }
                                     else sinfo += "<td>顶级目录</td>";
                                     sinfo += "<td>" + dt.Rows[i]["ordernum"].ToString().Trim() + "</td>";
@@ -103,10 +103,10 @@ namespace welrevan._TALDAFEN.user.xinya.userxinyaindex
                                 sinfo += "<tr style=\"background:#111111;color:white; text-align:center;\"><td>名称</td><td>分类名称</td><td>操作</td></tr>";
                                 for (int i = 0; i < dt.Rows.Count; i++)
                                 {
-                                    sinfo += "<tr><td><a href=\"\">" + dt.Rows[i]["shorttitle"].ToString().Trim() + "</a></td>";
+                                    sinfo += "<tr><td><a href=\"\">" + HttpUtility.HtmlEncode(dt.Rows[i]["shorttitle"].ToString().Trim()) + "</a></td>";
                                     string sqlev = "select shorttitle from [psort] where ishide='0' and id=" + dt.Rows[i]["sort_id"].ToString();
                                     Dictionary<string, string> dicev = ul.dicColNameRows(sqlev);
-                                    sinfo += "<td>" + dicev["shorttitle"] + "</td>";
+                                    sinfo += "<td>" + HttpUtility.HtmlEncode(dicev["shorttitle"]) + "</td>";
                                     sinfo += "<td>" + opera.Replace("$$$id$$$", dt.Rows[i]["id"].ToString()) + "</td></tr>";
                                 }
                                 sinfo += "</table>";
@@ -126,14 +126,14 @@ namespace welrevan._TALDAFEN.user.xinya.userxinyaindex
                                     Dictionary<string, string> dic = ul.dicColNameRows(sqlselectid);
                                     sinfo += "<tr>";
                                     if (dic["id"] != null)
-                                        sinfo += "<td><a href=\"" + url + dt.Rows[i]["id"].ToString() + "-1" + ext + "\">" + dt.Rows[i]["shorttitle"].ToString().Trim() + "</a></td>";
-                                    else sinfo += "<td style='color:red;'>" + dt.Rows[i]["shorttitle"].ToString().Trim() + "</td>";
+                                        sinfo += "<td><a href=\"" + url + dt.Rows[i]["id"].ToString() + "-1" + ext + "\">" + HttpUtility.HtmlEncode(dt.Rows[i]["shorttitle"].ToString().Trim()) + "</a></td>";
+                                    else sinfo += "<td style='color:red;'>" + HttpUtility.HtmlEncode(dt.Rows[i]["shorttitle"].ToString().Trim()) + "</td>";
 
                                     if (dt.Rows[i]["nfatherid"].ToString().Trim() != "0")
                                     {
                                         string sqlev = "select shorttitle from [" + TableName + "] where id=" + dt.Rows[i]["nfatherid"].ToString().Trim();
                                         Dictionary<string, string> dicev = ul.dicColNameRows(sqlev);
-                                        sinfo += "<td>" + dicev["shorttitle"] + "</td>";
+                                        sinfo += "<td>" + HttpUtility.HtmlEncode(dicev["shorttitle"]) + "</td>";
                                     }
                                     else sinfo += "<td>顶级目录</td>";
                                     sinfo += "<td>" + dt.Rows[i]["ordernum"].ToString().Trim() + "</td>";
@@ -148,14 +148,14 @@ namespace welrevan._TALDAFEN.user.xinya.userxinyaindex
                                 sinfo += "<tr style=\"background:#111111;color:white; text-align:center;\"><td>名称</td><td>分类名称</td><td>操作</td></tr>";
                                 for (int i = 0; i < dt.Rows.Count; i++)
                                 {
-                                    sinfo += "<tr><td><a href=\"" + fid + "n"+dt.Rows[i]["id"] +ext + "\" target=\"_blank\">" + dt.Rows[i]["shorttitle"].ToString().Trim() + "</a></td>";
+                                    sinfo += "<tr><td><a href=\"" + fid + "n"+dt.Rows[i]["id"] +ext + "\" target=\"_blank\">" + HttpUtility.HtmlEncode(dt.Rows[i]["shorttitle"].ToString().Trim()) + "</a></td>";
                                     string evid = dt.Rows[i]["nsort_id"].ToString().Trim();
                                     evid=evid.Substring(evid.LastIndexOf(",")+1);
                                     string sqlev = "select id,shorttitle from [nsort] where id=" + evid;
                                     Dictionary<string, string> dicev = ul.dicColNameRows(sqlev);
                                     if (id != dicev["id"])
-                                        sinfo += "<td><a href=\"" + url + "/" + dicev["id"] + ext + "\">" + dicev["shorttitle"] + "</a></td>";
-                                    else sinfo += "<td style='color:red;'>" + dicev["shorttitle"] + "</td>";
+                                        sinfo += "<td><a href=\"" + url + "/" + dicev["id"] + ext + "\">" + HttpUtility.HtmlEncode(dicev["shorttitle"]) + "</a></td>";
+                                    else sinfo += "<td style='color:red;'>" + HttpUtility.HtmlEncode(dicev["shorttitle"]) + "</td>";
 
                                     sinfo += "<td>" + opera.Replace("$$$id$$$", dt.Rows[i]["id"].ToString()) + "</td></tr>";
                                 }
@@ -167,7 +167,7 @@ namespace welrevan._TALDAFEN.user.xinya.userxinyaindex
                                 sinfo += "<tr style=\"background:#111111;color:white; text-align:center;\"><td>名称</td><td>操作</td></tr>";
                                 for (int i = 0; i < dt.Rows.Count; i++)
                                 {
-                                    sinfo += "<tr><td><a href=\"" + fid + "common" + dt.Rows[i]["id"] + ext + "\" target=\"_blank\">" + dt.Rows[i]["shorttitle"].ToString().Trim() + "</a></td>";
+                                    sinfo += "<tr><td><a href=\"" + fid + "common" + dt.Rows[i]["id"] + ext + "\" target=\"_blank\">" + HttpUtility.HtmlEncode(dt.Rows[i]["shorttitle"].ToString().Trim()) + "</a></td>";
                                     sinfo += "<td>" + opera.Replace("$$$id$$$", dt.Rows[i]["id"].ToString()) + "</td></tr>";
                                 }
                                 sinfo += "</table>";
@@ -178,8 +178,8 @@ namespace welrevan._TALDAFEN.user.xinya.userxinyaindex
                                 sinfo += "<tr style=\"background:#111111;color:white; text-align:center;\"><td>名称</td><td>缩写</td><td>操作</td></tr>";
                                 for (int i = 0; i < dt.Rows.Count; i++)
                                 {
-                                    sinfo += "<tr><td><a href=\"\">" + dt.Rows[i]["title"].ToString().Trim() + "</a></td>";
-                                    sinfo += "<td><a href=\"\">" + dt.Rows[i]["shorttitle"].ToString().Trim() + "</a></td>";
+                                    sinfo += "<tr><td><a href=\"\">" + HttpUtility.HtmlEncode(dt.Rows[i]["title"].ToString().Trim()) + "</a></td>";
+                                    sinfo += "<td><a href=\"\">" + HttpUtility.HtmlEncode(dt.Rows[i]["shorttitle"].ToString().Trim()) + "</a></td>";
                                     sinfo += "<td>" + opera.Replace("$$$id$$$", dt.Rows[i]["id"].ToString()) + "</td></tr>";
                                 }
                                 sinfo += "</table>";

@@ -24,10 +24,11 @@ namespace welrevan._TALDAFEN.xinya.admin.aspx
             string str = "select nsort_id from [news] group by nsort_id";
             u = new welrevan.UI.xinya.utils();
             DataTable dt=u.ld.ds(CommandType.Text, str, null).Tables[0];
-            for (int i = 0; i < dt.Rows.Count; i++)
-            {
-                ddlUp.Items.Add(new System.Web.UI.WebControls.ListItem(dt.Rows[i][0].ToString().Trim(), dt.Rows[i][0].ToString().Trim()));
-            }
+            if (!IsPostBack)//回发时列表项已由视图状态保留
+                for (int i = 0; i < dt.Rows.Count; i++)
+                {
+                    ddlUp.Items.Add(new System.Web.UI.WebControls.ListItem(dt.Rows[i][0].ToString().Trim(), dt.Rows[i][0].ToString().Trim()));
+                }
         }
         private void avrNfatherid(int nfatherid)
         {
@@ -53,7 +54,7 @@ namespace welrevan._TALDAFEN.xinya.admin.aspx
             {
                 string _alln = "";
                 this._nsort_id = "";
-                this.avrNfatherid(Convert.ToInt32(ddlUp.SelectedValue));
+                this.avrNfatherid(Convert.ToInt32(ddlUp.SelectedValue.Substring(ddlUp.SelectedValue.LastIndexOf(",") + 1)));//已是完整路径时取最后一级
                 _alln += _nsort_id;
                 _alln = _alln.Replace(",0,","");
                 u.ld.Operate(CommandType.Text, "update [news] set nsort_id='" + _alln + "' where id=" + dt.Rows[i][0], null);
