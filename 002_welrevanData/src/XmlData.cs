@@ -48,7 +48,7 @@ namespace welrevan.Data
             xmlStr = xmlStr.ToUpper();
             if (xmlDoc.SelectSingleNode(xmlStr) != null)
             {
-                if (xmlDoc.SelectSingleNode(xmlStr).LastChild != null)
+                if (xmlDoc.SelectSingleNode(xmlStr).LastChild != null && xmlDoc.SelectSingleNode(xmlStr).LastChild.Value != null)
                     return xmlDoc.SelectSingleNode(xmlStr).LastChild.Value.Trim().ToLower();
                 else
                     return "读取最后节点出错";
@@ -108,6 +108,7 @@ namespace welrevan.Data
 
         public string[,] getValue(string value)
         {
+            array = null;
             getValue(xmlDoc.DocumentElement, value);
             return array;
         }
@@ -131,7 +132,7 @@ namespace welrevan.Data
                         array[i, 1] = nodels[i].InnerXml.Trim();
                     }
                     array[nodels.Count, 0] = "shorttitle";
-                    array[nodels.Count, 1] = node.ParentNode.Attributes["DESC"].Value.Trim();
+                    array[nodels.Count, 1] = node.ParentNode.Attributes["DESC"] != null ? node.ParentNode.Attributes["DESC"].Value.Trim() : "";
                 }
                 else
                 {
@@ -151,6 +152,7 @@ namespace welrevan.Data
 
         public string[,] getValue(string value, bool blDesc)
         {
+            array = null;
             getValue(xmlDoc.DocumentElement, value, blDesc);
             return array;
         }
@@ -163,6 +165,7 @@ namespace welrevan.Data
             strXmlNode = strXmlNode.Trim().ToUpper();
             if (strXmlNode.Substring(0, 1) != "/")
                 strXmlNode = "/" + strXmlNode;
+            array = null;
             getValue(xmlDoc.DocumentElement.SelectSingleNode(strXmlNode), value, IsDefinedMenuStr);
             return array;
         }
@@ -209,7 +212,7 @@ namespace welrevan.Data
                 XmlNodeList nl = node.ChildNodes;
                 for (int i = 0; i < nl.Count; i++)
                 {
-                    if (nl.Item(i).Attributes["configtype"].Value.Trim() == configtype)//交换类型
+                    if (nl.Item(i).Attributes != null && nl.Item(i).Attributes["configtype"] != null && nl.Item(i).Attributes["configtype"].Value.Trim() == configtype)//交换类型
                     {
                         foreach (XmlNode n in nl[i].ChildNodes)
                         {
@@ -244,7 +247,7 @@ namespace welrevan.Data
                 XmlNodeList nl = node.ChildNodes;
                 for (int i = 0; i < nl.Count; i++)
                 {
-                    if (nl.Item(i).Attributes["configtype"].Value.Trim() == configtype)//交换类型
+                    if (nl.Item(i).Attributes != null && nl.Item(i).Attributes["configtype"] != null && nl.Item(i).Attributes["configtype"].Value.Trim() == configtype)//交换类型
                     {
                         foreach (XmlNode n in nl[i].ChildNodes)
                         {
@@ -312,6 +315,7 @@ namespace welrevan.Data
         /// <returns></returns>
         public string updateValue(string[,] arr, string keywords)
         {
+            m = 0;
             updateValue(xmlDoc.DocumentElement, arr, keywords);
             if (m == 0)
                 return "出现错误";
@@ -394,6 +398,7 @@ namespace welrevan.Data
         /// <returns></returns>
         public string[] ranSack(XmlNode node)
         {
+            arrList.Clear();
             doRanSack(node);
             return (string[])arrList.ToArray(typeof(string));
         }
@@ -453,7 +458,10 @@ namespace welrevan.Data
                         string strDesc = "";
                         if (nl[i].Attributes["DESC"] != null)
                             strDesc = nl[i].Attributes["DESC"].Value;
-                        result[i] = nl[i].Name.Trim() + strSplit + nl[i].LastChild.Value.Trim() + strSplit + strDesc;
+                        string strValue = "";//空节点或最后是元素的节点没有值
+                        if (nl[i].LastChild != null && nl[i].LastChild.Value != null)
+                            strValue = nl[i].LastChild.Value.Trim();
+                        result[i] = nl[i].Name.Trim() + strSplit + strValue + strSplit + strDesc;
                     }
                 }
             }
@@ -466,6 +474,7 @@ namespace welrevan.Data
         private bool IsUrl = true;
         public bool chkUrl(string url)
         {
+            IsUrl = true;
             chkUrl((XmlNode)xmlDoc.DocumentElement, url);
             return IsUrl;
         }

@@ -78,8 +78,9 @@ namespace welrevan.Data
         /// <returns></returns>
         public DataRow[] drGetSchema()
         {
-            // The empty filter keeps every row; only the sort order is applied.
-            return  dtGetSchemaTables().Select("", "ORDINAL_POSITION asc");
+            // The empty filter keeps every row; the tables schema has no ORDINAL_POSITION, so the
+            // rows are sorted by name.
+            return  dtGetSchemaTables().Select("", "TABLE_NAME asc");
           
         }
         /// <summary>
@@ -141,18 +142,19 @@ namespace welrevan.Data
             // returns an empty string.
             string ret = "";
             if (optype == "drop")
-                ret = "drop table " + QuoteName(table);
+                ret = "drop table " + QuoteName(table) + ";";
             else if (optype == "create")
             {
                 string csql = "create table " + QuoteName(table) + "(";
                 DataRow[] tb = drGetSchema(table);
                 // A column named id, in any letter case, is always written as the identity primary
-                // key with no leading comma; every other column is prefixed with a comma. For
-                // example, id followed by a non-nullable text column name of length 50 gives
-                // create table [t](id int not null IDENTITY PRIMARY KEY,name nvarchar(50) not
-                // null).
+                // key; a comma goes before every column but the first. For example, id followed
+                // by a non-nullable text column name of length 50 gives create table [t](id int
+                // not null IDENTITY PRIMARY KEY,name nvarchar(50) not null).
                 for (int i = 0; i < tb.Length; i++)
                 {
+                    if (i > 0)
+                        csql += ",";
                     if (tb[i]["COLUMN_NAME"].ToString().Trim().ToLower() == "id")
                     {
                         csql += "id int not null IDENTITY PRIMARY KEY";
@@ -168,10 +170,22 @@ namespace welrevan.Data
                         // adds not null.
                         if (tb[i]["IS_NULLABLE"].ToString().Trim().ToLower() == "false")
                             IsNullable = " not null";
-                        // A type code other than the three tested here leaves DataTypeGo empty, so
-                        // the column is written with no type.
-                        if (tb[i]["DATA_TYPE"].ToString().Trim() == "3")   //int
+                        // Each Access type code is written as its type: short integer, integer,
+                        // single, double, currency, date, yes/no, byte and text.
+                        if (tb[i]["DATA_TYPE"].ToString().Trim() == "2")   //smallint
+                            DataTypeGo = " smallint";
+                        else if (tb[i]["DATA_TYPE"].ToString().Trim() == "3")   //int
                             DataTypeGo = " int";
+                        else if (tb[i]["DATA_TYPE"].ToString().Trim() == "4")   //real
+                            DataTypeGo = " real";
+                        else if (tb[i]["DATA_TYPE"].ToString().Trim() == "5")   //float
+                            DataTypeGo = " float";
+                        else if (tb[i]["DATA_TYPE"].ToString().Trim() == "6")   //money
+                            DataTypeGo = " money";
+                        else if (tb[i]["DATA_TYPE"].ToString().Trim() == "11")   //bit
+                            DataTypeGo = " bit";
+                        else if (tb[i]["DATA_TYPE"].ToString().Trim() == "17")   //tinyint
+                            DataTypeGo = " tinyint";
                         else if (tb[i]["DATA_TYPE"].ToString().Trim() == "7")  //datetime
                             DataTypeGo = " datetime";
                         else if (tb[i]["DATA_TYPE"].ToString().Trim() == "130")  //nvarchar
@@ -192,10 +206,10 @@ namespace welrevan.Data
 
 
                         // Column names are written without brackets, unlike the table name.
-                        csql += "," + tb[i]["COLUMN_NAME"].ToString().Trim() + DataTypeGo + IsNullable + DataDefault;
+                        csql += tb[i]["COLUMN_NAME"].ToString().Trim() + DataTypeGo + IsNullable + DataDefault;
                     }
                 }
-                ret = csql + ")";
+                ret = csql + ");";
 
             }
             else if (optype == "insert")
@@ -210,22 +224,23 @@ namespace welrevan.Data
                     ret = "insert into " + QuoteName(table) + "(";
                     string column = "";
                     string value = "";
-                    // Unlike the whole-database backup, every column including id is written, and
-                    // each value is quoted as text whatever its type. For example, a row with id 5
-                    // and name a'b gives insert into [t](id,name) values('5','a"b').
+                    // Every column including id is written, and each value is quoted as text
+                    // whatever its type. For example, a row with id 5 and name a'b gives insert
+                    // into [t](id,name) values('5','a''b');
                     for (int i = 0; i < dt.Columns.Count; i++)
                     {
                         column += dt.Columns[i].ColumnName + ",";
-                        // Line breaks become <br />, and single quotes become double quotes, so
-                        // the value fits between the single quotes placed around it.
-                        string cv = dt.Rows[0][i].ToString().Trim().Replace("\r\n", "<br />");
-                        cv = cv.Replace("'", "\"");
-                        value += "'" + cv + "',";
+                        // The value is kept as it is: a single quote is doubled so the value fits
+                        // between the single quotes placed around it, and a null stays null.
+                        if (dt.Rows[0][i] == DBNull.Value)
+                            value += "null,";
+                        else
+                            value += "'" + dt.Rows[0][i].ToString().Replace("'", "''") + "',";
                     }
                     // Drops the trailing comma left by the loop.
                     column = column.Remove(column.Length - 1);
                     value = value.Remove(value.Length - 1);
-                    ret += column + ") values(" + value + ")";
+                    ret += column + ") values(" + value + ");";
                 }
                 else
                     return null;
@@ -248,8 +263,8 @@ namespace welrevan.Data
             //先删除表
             for (int i = 0; i < tbnames.Length; i++)
             {
-                // Statements are appended one after another with nothing placed between them.
-                create_sql += "drop table " + QuoteName(tbnames[i].ToString());
+                // Each statement ends with a semicolon, which reDataBase splits the script on.
+                create_sql += "drop table " + QuoteName(tbnames[i].ToString()) + ";";
             }
 
             //创建架构
@@ -261,10 +276,12 @@ namespace welrevan.Data
                 //组合创建架构语句
                 string csql = "create table " + QuoteName(tbnames[i].ToString()) + "(";
                 // Uses the same column rules as the create branch of the per-table overload: id
-                // becomes the identity primary key, and the other columns follow with a leading
-                // comma.
+                // becomes the identity primary key, and a comma goes before every column but the
+                // first.
                 for (int k = 0; k < tb.Length; k++)
                 {
+                    if (k > 0)
+                        csql += ",";
                     if (tb[k]["COLUMN_NAME"].ToString().Trim().ToLower() == "id")
                     {
                         csql += "id int not null IDENTITY PRIMARY KEY";
@@ -278,8 +295,20 @@ namespace welrevan.Data
                         string DataDefault = "";
                         if (tb[k]["IS_NULLABLE"].ToString().Trim().ToLower() == "false")
                             IsNullable = " not null";
-                        if (tb[k]["DATA_TYPE"].ToString().Trim() == "3")   //int
+                        if (tb[k]["DATA_TYPE"].ToString().Trim() == "2")   //smallint
+                            DataTypeGo = " smallint";
+                        else if (tb[k]["DATA_TYPE"].ToString().Trim() == "3")   //int
                             DataTypeGo = " int";
+                        else if (tb[k]["DATA_TYPE"].ToString().Trim() == "4")   //real
+                            DataTypeGo = " real";
+                        else if (tb[k]["DATA_TYPE"].ToString().Trim() == "5")   //float
+                            DataTypeGo = " float";
+                        else if (tb[k]["DATA_TYPE"].ToString().Trim() == "6")   //money
+                            DataTypeGo = " money";
+                        else if (tb[k]["DATA_TYPE"].ToString().Trim() == "11")   //bit
+                            DataTypeGo = " bit";
+                        else if (tb[k]["DATA_TYPE"].ToString().Trim() == "17")   //tinyint
+                            DataTypeGo = " tinyint";
                         else if (tb[k]["DATA_TYPE"].ToString().Trim() == "7")  //datetime
                             DataTypeGo = " datetime";
                         else if (tb[k]["DATA_TYPE"].ToString().Trim() == "130")  //nvarchar
@@ -295,10 +324,10 @@ namespace welrevan.Data
 
 
 
-                        csql += "," + tb[k]["COLUMN_NAME"].ToString().Trim() + DataTypeGo + IsNullable + DataDefault;
+                        csql += tb[k]["COLUMN_NAME"].ToString().Trim() + DataTypeGo + IsNullable + DataDefault;
                     }
                 }
-                create_sql += csql + ")";
+                create_sql += csql + ");";
             }
             //是否备份数据
             if (backData)
@@ -309,21 +338,13 @@ namespace welrevan.Data
                     // Reads every row of the table into memory at once through ds.
                     string strsql = "select * from " + QuoteName(tbnames[i].ToString());
                     DataTable dt = ds(CommandType.Text, strsql, null).Tables[0];
-                    // One slot fewer than the column count is reserved because the id column is
-                    // skipped. The table must therefore hold exactly one column named id, in any
-                    // letter case, for every slot to be filled.
-                    string[] colname = new string[dt.Columns.Count - 1];
+                    // Every column is kept, id too: Access takes given values for an identity column,
+                    // so the restored rows keep their ids and the references between tables.
+                    string[] colname = new string[dt.Columns.Count];
                     int k = 0;
                     for (int j = 0; j < dt.Columns.Count; j++)
-                    {
-                        if (dt.Columns[j].ColumnName.Trim().ToLower() != "id")
-                        {
-                            colname[k] = dt.Columns[j].ColumnName.Trim();
-                            k++;
-                        }
-                    }
-                    // Each row becomes its own insert that leaves out id, so the identity column
-                    // declared in the create statement supplies that value.
+                        colname[j] = dt.Columns[j].ColumnName.Trim();
+                    // Each row becomes its own insert.
                     for (int j = 0; j < dt.Rows.Count; j++)
                     {
                         create_sql += "insert into " + QuoteName(tbnames[i].ToString()) + "(";
@@ -332,15 +353,17 @@ namespace welrevan.Data
                         for (k = 0; k < colname.Length; k++)
                         {
                             column += colname[k].ToString() + ",";
-                            // Values are looked up by column name. As in the single-row insert,
-                            // line breaks become <br /> and single quotes become double quotes.
-                            string cv = dt.Rows[j][colname[k].ToString()].ToString().Trim().Replace("\r\n", "<br />");
-                            cv = cv.Replace("'", "\"");
-                            value += "'" + cv + "',";
+                            // Values are looked up by column name and kept as in the single-row
+                            // insert: single quotes doubled, nulls left null.
+                            object cv = dt.Rows[j][colname[k].ToString()];
+                            if (cv == DBNull.Value)
+                                value += "null,";
+                            else
+                                value += "'" + cv.ToString().Replace("'", "''") + "',";
                         }
                         column = column.Remove(column.Length - 1);
                         value = value.Remove(value.Length - 1);
-                        create_sql += column + ") values(" + value + ")";
+                        create_sql += column + ") values(" + value + ");";
 
 
                     }
@@ -359,10 +382,22 @@ namespace welrevan.Data
         /// <returns></returns>
         public string reDataBase(string sql)
         {
-            string retMessage = "";
-            // Runs the whole script as one text command and returns OK or the error message from
-            // Operate.
-            retMessage = Operate(CommandType.Text, sql, null);
+            string retMessage = "OK";
+            // Access runs one statement a command, so the script is split on the semicolons that
+            // stand outside quotes and run statement by statement. Returns OK, or the first error
+            // message from Operate.
+            bool quoted = false;
+            for (int i = 0, start = 0; i <= sql.Length && retMessage == "OK"; i++)
+            {
+                if (i < sql.Length && sql[i] == '\'')
+                    quoted = !quoted;
+                else if (i == sql.Length || (sql[i] == ';' && !quoted))
+                {
+                    if (sql.Substring(start, i - start).Trim() != "")
+                        retMessage = Operate(CommandType.Text, sql.Substring(start, i - start), null);
+                    start = i + 1;
+                }
+            }
 
             return retMessage;
         }

@@ -72,7 +72,8 @@ namespace welrevan.Data
         /// <returns></returns>
         public DataRow[] drGetSchema()
         {
-            return dtGetSchemaTables().Select("", "ORDINAL_POSITION asc");
+            // The tables collection has no ORDINAL_POSITION, so its rows are sorted by name.
+            return dtGetSchemaTables().Select("", "TABLE_NAME asc");
 
         }
         /// <summary>
@@ -146,6 +147,9 @@ namespace welrevan.Data
                 string csql = "create table " + QuoteName(tbnames[i].ToString()) + "(";
                 for (int k = 0; k < tb.Length; k++)
                 {
+                    // A comma goes before every column but the first, wherever id stands.
+                    if (k > 0)
+                        csql += ",";
                     if (tb[k]["COLUMN_NAME"].ToString().Trim().ToLower() == "id")
                     {
                         csql += "id int not null IDENTITY PRIMARY KEY";
@@ -164,15 +168,15 @@ namespace welrevan.Data
 
                         // Here DATA_TYPE holds the type name itself, so no code lookup is needed.
                         DataTypeGo = tb[k]["DATA_TYPE"].ToString().Trim();
-                        // ntext, int and datetime are written bare. Every other type gets its
-                        // CHARACTER_MAXIMUM_LENGTH in parentheses, so nvarchar with length 50
-                        // becomes nvarchar(50).
-                        if (DataTypeGo == "ntext" || DataTypeGo == "int" || DataTypeGo == "datetime")
-                        { }
-                      else
-                        {
-                            DataTypeGo = DataTypeGo + "(" + tb[k]["CHARACTER_MAXIMUM_LENGTH"].ToString().Trim() + ")";
-                        }
+                        // The char and binary types get their CHARACTER_MAXIMUM_LENGTH in
+                        // parentheses, -1 being max, so nvarchar with length 50 becomes
+                        // nvarchar(50); decimal and numeric get precision and scale. Every other
+                        // type, such as ntext, int, datetime, bit or float, is written bare.
+                        string length = tb[k]["CHARACTER_MAXIMUM_LENGTH"].ToString().Trim();
+                        if (DataTypeGo.EndsWith("char") || DataTypeGo.EndsWith("binary"))
+                            DataTypeGo = DataTypeGo + "(" + (length == "-1" ? "max" : length) + ")";
+                        else if (DataTypeGo == "decimal" || DataTypeGo == "numeric")
+                            DataTypeGo = DataTypeGo + "(" + tb[k]["NUMERIC_PRECISION"].ToString().Trim() + "," + tb[k]["NUMERIC_SCALE"].ToString().Trim() + ")";
                         DataTypeGo = " "+DataTypeGo;
 
                         // The server wraps defaults in parentheses, and the wrapping ones are
@@ -185,7 +189,7 @@ namespace welrevan.Data
                             DataDefault = " default " + def;
 
 
-                        csql += "," + tb[k]["COLUMN_NAME"].ToString().Trim() + DataTypeGo + IsNullable + DataDefault;
+                        csql += tb[k]["COLUMN_NAME"].ToString().Trim() + DataTypeGo + IsNullable + DataDefault;
                     }
                 }
                 create_sql += csql + ")";
@@ -198,18 +202,20 @@ namespace welrevan.Data
                 {
                     string strsql = "select * from " + QuoteName(tbnames[i].ToString());
                     dt = ds(CommandType.Text, strsql, null).Tables[0];
-                    // One slot fewer than the column count is kept because id is skipped, so the
-                    // table must hold exactly one column named id, in any letter case.
-                    string[] colname = new string[dt.Columns.Count - 1];
+                    // Every column is kept, id too, so the restored rows keep their ids and the
+                    // references between tables. The create statement makes id an identity
+                    // column, which takes given values only while identity_insert is on.
+                    string[] colname = new string[dt.Columns.Count];
                     int k = 0;
+                    string identity = "";
                     for (int j = 0; j < dt.Columns.Count; j++)
                     {
-                        if (dt.Columns[j].ColumnName.Trim().ToLower() != "id")
-                        {
-                            colname[k] = dt.Columns[j].ColumnName.Trim();
-                            k++;
-                        }
+                        colname[j] = dt.Columns[j].ColumnName.Trim();
+                        if (colname[j].ToLower() == "id")
+                            identity = "set identity_insert " + QuoteName(tbnames[i].ToString());
                     }
+                    if (identity != "")
+                        create_sql += identity + " on ";
                     for (int j = 0; j < dt.Rows.Count; j++)
                     {
                         create_sql += "insert into " + QuoteName(tbnames[i].ToString()) + "(";
@@ -218,11 +224,13 @@ namespace welrevan.Data
                         for (k = 0; k < colname.Length; k++)
                         {
                             column += colname[k].ToString() + ",";
-                            // Line breaks are removed here rather than turned into <br />; single
-                            // quotes still become double quotes.
-                            string cv = dt.Rows[j][colname[k].ToString()].ToString().Trim().Replace("\r\n", "");
-                            cv = cv.Replace("'", "\"");
-                            value += "'" + cv + "',";
+                            // The value is kept as it is: a single quote is doubled inside the
+                            // quotes placed around it, and a null stays null.
+                            object cv = dt.Rows[j][colname[k].ToString()];
+                            if (cv == DBNull.Value)
+                                value += "null,";
+                            else
+                                value += "'" + cv.ToString().Replace("'", "''") + "',";
                         }
                         column = column.Remove(column.Length - 1);
                         value = value.Remove(value.Length - 1);
@@ -230,6 +238,8 @@ namespace welrevan.Data
 
 
                     }
+                    if (identity != "")
+                        create_sql += identity + " off ";
 
                 }
             }

@@ -5,6 +5,7 @@
  * SQL 译成 PostgreSQL 的写法后交给 PostgreSQL(SQLSERVER_PG 的连接字符串,数据库取登录时的数据库名)执行:
  * [名称] 不分大小写,SysObjects 和 INFORMATION_SCHEMA 只给网站自己的表,类型名按 SQL Server 的说法;
  * 一个批处理里不用分隔符连写的多条语句逐条执行,一条出错不影响下一条,错误以 TDS 错误返回。
+ * set identity_insert 表 off 之后,标识从表里最大的 id 之后继续。
  */
 using System.Net;
 using System.Net.Sockets;
@@ -324,11 +325,14 @@ class Session
         {
             bool more = i < statements.Count - 1;
             string text = Sql.Translate(statements[i]);
+            //set identity_insert 表 off:PostgreSQL 的标识列本就收下给定的id,关上时让标识从表里最大的id之后继续
+            Match identity = Regex.Match(text, @"^set\s+identity_insert\s+(\S+)\s+off$", RegexOptions.IgnoreCase);
+            if (identity.Success) text = "select setval(pg_get_serial_sequence('" + identity.Groups[1].Value.Replace("'", "''") + "', 'id'), coalesce(max(id), 0) + 1, false) from " + identity.Groups[1].Value;
             if (Environment.GetEnvironmentVariable("SQLSERVER_LOG") == "1") Console.WriteLine(text + " -- " + string.Join(", ", parms.Select(p => p.Item1 + "=" + p.Item2)));
         retry:
             try
             {
-                if (Regex.IsMatch(text, @"^\s*set\s+(?!search_path)\w+\s+(on|off|\d+)\s*$", RegexOptions.IgnoreCase))
+                if (Regex.IsMatch(text, @"^\s*set\s+(?!search_path)\w+\s+(""[^""]*""\s+)?(on|off|\d+)\s*$", RegexOptions.IgnoreCase))
                 {
                     Done(done, 0, 0, more || rpc);
                     continue;
@@ -420,10 +424,10 @@ class Session
 /// </summary>
 static class Sql
 {
-    static readonly Regex StatementStart = new Regex(@"\G(drop\s+table|create\s+table|insert\s+into)\b", RegexOptions.IgnoreCase);
+    static readonly Regex StatementStart = new Regex(@"\G(drop\s+table|create\s+table|insert\s+into|set\s+identity_insert)\b", RegexOptions.IgnoreCase);
 
     /// <summary>
-    /// 按分号和顶层的 drop table、create table、insert into 拆成多条语句
+    /// 按分号和顶层的 drop table、create table、insert into、set identity_insert 拆成多条语句
     /// </summary>
     public static List<string> Split(string sql)
     {

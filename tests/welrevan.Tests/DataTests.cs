@@ -47,16 +47,32 @@ namespace welrevan.Tests
         {
             var ld = Site.Db();
             ld.Operate(CommandType.Text, "insert into [countinfo](sort_id,host,ip) values(7,'it''s','1.2.3.4')", null);
-            string[] tables = ld.getTables();
-            string[] before = tables.Select(t => ld.Select(CommandType.Text, "select count(0) from [" + t + "]", null)).ToArray();
-            string script = ld.bkDataBase(true);
-            Assert.StartsWith("drop table [autocomplete]drop table [common]", script);
-            Assert.Equal("OK", ld.reDataBase(script));
-            Assert.Equal(before, tables.Select(t => ld.Select(CommandType.Text, "select count(0) from [" + t + "]", null)).ToArray());
-            DataRow row = ld.ds(CommandType.Text, "select * from [countinfo] where sort_id=7", null).Tables[0].Rows[0];
-            Assert.Equal("it\"s", row["host"]);
-            Assert.NotEqual("", row["addtime"].ToString());
-            Assert.Equal("int", ld.drGetSchema("countinfo").First(r => (string)r["COLUMN_NAME"] == "id")["DATA_TYPE"]);
+            //id 有空缺;另一张表没有 id 列,有浮点和小数列,值带换行、首尾空格和 null
+            ld.Operate(CommandType.Text, "insert into [countinfo](sort_id) values(8);delete from [countinfo] where sort_id=8;insert into [countinfo](sort_id) values(9)", null);
+            Assert.Equal("OK", ld.Operate(CommandType.Text, "create table [noid](note nvarchar(50),f float,d decimal(10,2))insert into [noid] values(' a''b\r\nc ',1.5,null)", null));
+            try
+            {
+                string[] tables = ld.getTables();
+                string[] before = tables.Select(t => ld.Select(CommandType.Text, "select count(0) from [" + t + "]", null)).ToArray();
+                string ids = string.Join(",", ld.ds(CommandType.Text, "select id from [countinfo] order by id", null).Tables[0].Rows.Cast<DataRow>().Select(r => r[0]));
+                string script = ld.bkDataBase(true);
+                Assert.StartsWith("drop table [autocomplete]drop table [common]", script);
+                Assert.Equal("OK", ld.reDataBase(script));
+                Assert.Equal(before, tables.Select(t => ld.Select(CommandType.Text, "select count(0) from [" + t + "]", null)).ToArray());
+                Assert.Equal(ids, string.Join(",", ld.ds(CommandType.Text, "select id from [countinfo] order by id", null).Tables[0].Rows.Cast<DataRow>().Select(r => r[0])));
+                DataRow row = ld.ds(CommandType.Text, "select * from [countinfo] where sort_id=7", null).Tables[0].Rows[0];
+                Assert.Equal("it's", row["host"]);
+                Assert.NotEqual("", row["addtime"].ToString());
+                row = ld.ds(CommandType.Text, "select * from [noid]", null).Tables[0].Rows[0];
+                Assert.Equal(new object[] { " a'b\r\nc ", "1.5", DBNull.Value }, row.ItemArray);
+                Assert.Equal("OK", ld.Operate(CommandType.Text, "insert into [countinfo](sort_id) values(10)", null));
+                Assert.Equal("int", ld.drGetSchema("countinfo").First(r => (string)r["COLUMN_NAME"] == "id")["DATA_TYPE"]);
+                Assert.Equal(tables, ld.drGetSchema().Select(r => (string)r["TABLE_NAME"]));
+            }
+            finally
+            {
+                ld.Operate(CommandType.Text, "drop table [noid]", null);
+            }
         }
 
         [Fact]
