@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # 网站的启动和测试:
 #   ./run.sh start   安装缺少的软件,构建,启动 PostgreSQL、SQL Server 替身、fastcgi-mono-server4 和 nginx,
-#                    在 http://127.0.0.1:$SITE_PORT/ 上服务 001_welrevanTALDAFEN/src,Ctrl+C 停止全部
+#                    在 http://127.0.0.1:$SITE_PORT/ 上服务 welrevanTALDAFEN/src,Ctrl+C 停止全部
 #   ./run.sh test    同样启动一份网站副本(.run/test-site,数据库 taldafen_test,端口 $TEST_PORT),运行 tests/ 下的测试后全部停止
 set -euo pipefail
 cd "$(dirname "$0")"
@@ -47,7 +47,7 @@ create_db() {
 }
 
 build() {
-  dotnet build -nologo -v q 001_welrevanTALDAFEN/welrevanTALDAFEN.csproj
+  dotnet build -nologo -v q welrevanTALDAFEN/welrevanTALDAFEN.csproj
   dotnet build -nologo -v q stubs/sqlserver/sqlserver.csproj -o "$RUN/sqlserver"
 }
 
@@ -102,7 +102,7 @@ case "${1:-}" in
     create_db taldafen
     build
     start_stub
-    start_site "$ROOT/001_welrevanTALDAFEN/src" "$SITE_PORT" site
+    start_site "$ROOT/welrevanTALDAFEN/src" "$SITE_PORT" site
     echo "site: http://127.0.0.1:$SITE_PORT/aspx/index.aspx  (Ctrl+C stops it)"
     wait
     ;;
@@ -116,7 +116,7 @@ case "${1:-}" in
     rm -rf "$RUN/test-site"
     mkdir -p "$RUN/test-site"
     # 只复制项目的文件和 bin,不带运行时留下的上传、采集任务和安装锁文件
-    (cd 001_welrevanTALDAFEN/src && { git ls-files -co --exclude-standard .; echo bin; } | tar -cf - -T -) | tar -xf - -C "$RUN/test-site"
+    (cd welrevanTALDAFEN/src && { git ls-files -co --exclude-standard .; echo bin; } | tar -cf - -T -) | tar -xf - -C "$RUN/test-site"
     sed -i 's/database=taldafen;/database=taldafen_test;/' "$RUN/test-site/web.config"
     start_site "$RUN/test-site" "$TEST_PORT" test
     status=0
