@@ -475,7 +475,7 @@ namespace welrevan.Data
         public bool chkUrl(string url)
         {
             IsUrl = true;
-            chkUrl((XmlNode)xmlDoc.DocumentElement, url);
+            chkUrl(xmlDoc.DocumentElement, url);
             return IsUrl;
         }
 

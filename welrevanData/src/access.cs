@@ -117,8 +117,7 @@ namespace welrevan.Data
                         arry.Add(dt.Rows[i]["TABLE_NAME"].ToString().Trim());
                 }
                 // Gives an empty array when no row matches.
-                string[] table = (string[])arry.ToArray(typeof(string));
-                return table;
+                return (string[])arry.ToArray(typeof(string));
             }
             catch (Exception ex)
             {

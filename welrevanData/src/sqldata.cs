@@ -106,8 +106,7 @@ namespace welrevan.Data
                 {
                     arry.Add(dt.Rows[i][0].ToString().Trim());
                 }
-                string[] table = (string[])arry.ToArray(typeof(string));
-                return table;
+                return (string[])arry.ToArray(typeof(string));
             }
             catch (Exception ex)
             {
@@ -255,11 +254,8 @@ namespace welrevan.Data
         /// <returns></returns>
         public string reDataBase(string sql)
         {
-            string retMessage = "";
             // Returns OK on success or the error message from Operate.
-            retMessage = Operate(CommandType.Text, sql, null);
-
-            return retMessage;
+            return Operate(CommandType.Text, sql, null);
         }
         /// <summary>
         /// Returns OK on success. Any failure is caught, and its message is returned instead.

@@ -21,7 +21,6 @@ namespace welrevan._TALDAFEN.aspx
                 cs.DataPath = Server.MapPath(webconfig.getConfig("ipconfig"));
                 cs.IP = ipaddress;
                 string result = cs.IPLocation();
-                string errMsg = cs.ErrMsg;
                 result = result.Replace("CZ88.NET", "");
                 result = result.Trim();
                 if (Request.QueryString["id"] != null)

@@ -14,12 +14,11 @@ namespace welrevan._TALDAFEN.indexaspx
             int count = Request.Files.Count;
             if (count == 0) return;//没有上传文件
             HttpPostedFile uploadFile = Request.Files[0];
-            string img = "";
             string uploadpath =Request.Form["uploadpath"]!=null?Request.Form["uploadpath"].ToString().Trim():"";
 
-            img = Server.MapPath("uploadconfig.xml");
+            string config = Server.MapPath("uploadconfig.xml");
 
-            string str = UI.xinya.upload.uploadImage(img, uploadpath, uploadFile);
+            string str = UI.xinya.upload.uploadImage(config, uploadpath, uploadFile);
             string[] par=str.Split('|');
             Literal li = new Literal();
             li.Text = @"<script>window.parent.LoadIMG('"+par[0].ToString()+"');</script>";

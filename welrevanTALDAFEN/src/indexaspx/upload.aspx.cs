@@ -15,7 +15,7 @@ namespace welrevan._TALDAFEN.indexaspx
             if (Request.Files.Count > 0)
             {
                 string result = "";
-                string type = Request.Form["typehidden"] != null ? Request.Form["typehidden"].ToString() : "icon"; ;
+                string type = Request.Form["typehidden"] != null ? Request.Form["typehidden"].ToString() : "icon";
                 if (webconfig.getConfig(type) != null)
                 {
                     

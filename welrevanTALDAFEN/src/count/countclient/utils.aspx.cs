@@ -25,15 +25,14 @@ namespace welrevan._TALDAFEN.count.countclient
                 {
                     u.ld.Operate(CommandType.Text, "update [sort] set counts=counts+1 where id=" + sqlId(sortid), null);
                     string sqlstr = "insert into [" + type + "info](sort_id,host,ip) values(" + sqlId(sortid) + ",'" + host.Replace("'", "''") + "','" + Request.UserHostAddress + "')";
-                    string mark = u.ld.Operate(CommandType.Text, sqlstr, null);
+                    u.ld.Operate(CommandType.Text, sqlstr, null);
                     done("");
                 }
                 else if (type == "count")
                 {
                     string sqlstr = "insert into [" + type + "info](sort_id,host,ip) values(" + sqlId(sortid) + ",'" + host.Replace("'", "''") + "','" + Request.UserHostAddress + "')";
                     u.ld.Operate(CommandType.Text, sqlstr, null);
-                    string mark = "";
-                    mark = iofso.utils.ReadFile(Server.MapPath("/count/templates/default/template/" + type + ".htm.aspx"), "utf-8");
+                    string mark = iofso.utils.ReadFile(Server.MapPath("/count/templates/default/template/" + type + ".htm.aspx"), "utf-8");
                     Dictionary<string, string> dic = u.dicColNameRows("select counts,url,title from [sort] where id=" + sqlId(sortid));
                     mark = mark.Replace("---$$$url$$$---", dic["url"]);
                     mark = mark.Replace("---$$$banben$$$---", dic["title"]);
@@ -43,8 +42,7 @@ namespace welrevan._TALDAFEN.count.countclient
                 }
                 else if (type == "message")
                 {
-                    string mark = "";
-                    mark = iofso.utils.ReadFile(Server.MapPath("/count/templates/default/template/" + type + ".htm.aspx"), "utf-8");
+                    string mark = iofso.utils.ReadFile(Server.MapPath("/count/templates/default/template/" + type + ".htm.aspx"), "utf-8");
                     mark = mark.Replace("\r\n", "");
                     mark = document(mark);
                     //网址在双引号字符串里,这个字符串又在setTimeout的单引号字符串里,所以编码两次

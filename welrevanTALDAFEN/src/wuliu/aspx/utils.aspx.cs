@@ -16,8 +16,6 @@ namespace welrevan._TALDAFEN.wuliu.aspx
         {
             string optype = Request.QueryString["optype"];
             UI.wuliu.utils classinstance = new UI.wuliu.utils();
-            System.Type classtype = classinstance.GetType();
-            object obj = classtype.InvokeMember(null, System.Reflection.BindingFlags.DeclaredOnly | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.CreateInstance, null, null, null);
 
             string str = "WRONG";
 
@@ -87,7 +85,6 @@ namespace welrevan._TALDAFEN.wuliu.aspx
                  if (keys.Length > 0)
                  {
                      string strsql = "insert into [info](chufa,zhida,gongsi,content,isHide) values(";
-                     string[,] xml = new string[keys.Length, 2];
 
                      for(int i = 0;i < keys.Length ;i++)
                      {
