@@ -171,23 +171,23 @@ namespace welrevan.Data
                             IsNullable = " not null";
                         // Each Access type code is written as its type: short integer, integer,
                         // single, double, currency, date, yes/no, byte and text.
-                        if (tb[i]["DATA_TYPE"].ToString().Trim() == "2")   //smallint
+                        if (tb[i]["DATA_TYPE"].ToString().Trim() == OleDbType.SmallInt.ToString("d"))   //smallint
                             DataTypeGo = " smallint";
-                        else if (tb[i]["DATA_TYPE"].ToString().Trim() == "3")   //int
+                        else if (tb[i]["DATA_TYPE"].ToString().Trim() == OleDbType.Integer.ToString("d"))   //int
                             DataTypeGo = " int";
-                        else if (tb[i]["DATA_TYPE"].ToString().Trim() == "4")   //real
+                        else if (tb[i]["DATA_TYPE"].ToString().Trim() == OleDbType.Single.ToString("d"))   //real
                             DataTypeGo = " real";
-                        else if (tb[i]["DATA_TYPE"].ToString().Trim() == "5")   //float
+                        else if (tb[i]["DATA_TYPE"].ToString().Trim() == OleDbType.Double.ToString("d"))   //float
                             DataTypeGo = " float";
-                        else if (tb[i]["DATA_TYPE"].ToString().Trim() == "6")   //money
+                        else if (tb[i]["DATA_TYPE"].ToString().Trim() == OleDbType.Currency.ToString("d"))   //money
                             DataTypeGo = " money";
-                        else if (tb[i]["DATA_TYPE"].ToString().Trim() == "11")   //bit
+                        else if (tb[i]["DATA_TYPE"].ToString().Trim() == OleDbType.Boolean.ToString("d"))   //bit
                             DataTypeGo = " bit";
-                        else if (tb[i]["DATA_TYPE"].ToString().Trim() == "17")   //tinyint
+                        else if (tb[i]["DATA_TYPE"].ToString().Trim() == OleDbType.UnsignedTinyInt.ToString("d"))   //tinyint
                             DataTypeGo = " tinyint";
-                        else if (tb[i]["DATA_TYPE"].ToString().Trim() == "7")  //datetime
+                        else if (tb[i]["DATA_TYPE"].ToString().Trim() == OleDbType.Date.ToString("d"))  //datetime
                             DataTypeGo = " datetime";
-                        else if (tb[i]["DATA_TYPE"].ToString().Trim() == "130")  //nvarchar
+                        else if (tb[i]["DATA_TYPE"].ToString().Trim() == OleDbType.WChar.ToString("d"))  //nvarchar
                         {
                             // A maximum length of 0 is written as ntext; any other length is
                             // copied into nvarchar(n).
@@ -294,23 +294,23 @@ namespace welrevan.Data
                         string DataDefault = "";
                         if (tb[k]["IS_NULLABLE"].ToString().Trim().ToLower() == "false")
                             IsNullable = " not null";
-                        if (tb[k]["DATA_TYPE"].ToString().Trim() == "2")   //smallint
+                        if (tb[k]["DATA_TYPE"].ToString().Trim() == OleDbType.SmallInt.ToString("d"))   //smallint
                             DataTypeGo = " smallint";
-                        else if (tb[k]["DATA_TYPE"].ToString().Trim() == "3")   //int
+                        else if (tb[k]["DATA_TYPE"].ToString().Trim() == OleDbType.Integer.ToString("d"))   //int
                             DataTypeGo = " int";
-                        else if (tb[k]["DATA_TYPE"].ToString().Trim() == "4")   //real
+                        else if (tb[k]["DATA_TYPE"].ToString().Trim() == OleDbType.Single.ToString("d"))   //real
                             DataTypeGo = " real";
-                        else if (tb[k]["DATA_TYPE"].ToString().Trim() == "5")   //float
+                        else if (tb[k]["DATA_TYPE"].ToString().Trim() == OleDbType.Double.ToString("d"))   //float
                             DataTypeGo = " float";
-                        else if (tb[k]["DATA_TYPE"].ToString().Trim() == "6")   //money
+                        else if (tb[k]["DATA_TYPE"].ToString().Trim() == OleDbType.Currency.ToString("d"))   //money
                             DataTypeGo = " money";
-                        else if (tb[k]["DATA_TYPE"].ToString().Trim() == "11")   //bit
+                        else if (tb[k]["DATA_TYPE"].ToString().Trim() == OleDbType.Boolean.ToString("d"))   //bit
                             DataTypeGo = " bit";
-                        else if (tb[k]["DATA_TYPE"].ToString().Trim() == "17")   //tinyint
+                        else if (tb[k]["DATA_TYPE"].ToString().Trim() == OleDbType.UnsignedTinyInt.ToString("d"))   //tinyint
                             DataTypeGo = " tinyint";
-                        else if (tb[k]["DATA_TYPE"].ToString().Trim() == "7")  //datetime
+                        else if (tb[k]["DATA_TYPE"].ToString().Trim() == OleDbType.Date.ToString("d"))  //datetime
                             DataTypeGo = " datetime";
-                        else if (tb[k]["DATA_TYPE"].ToString().Trim() == "130")  //nvarchar
+                        else if (tb[k]["DATA_TYPE"].ToString().Trim() == OleDbType.WChar.ToString("d"))  //nvarchar
                         {
                             if (tb[k]["CHARACTER_MAXIMUM_LENGTH"].ToString().Trim() == "0")
                                 DataTypeGo = " ntext";
