@@ -18,8 +18,8 @@ namespace welrevan._TALDAFEN.user.xinya.userxinyaindex
         {
             url = Request.QueryString["url"];
             UI.utils classinstance = new UI.utils();
-            string tableClassname = classinstance.tableName(url);
-            if (tableClassname != null)
+            string tableName = classinstance.tableName(url);
+            if (tableName != null)
             {
                 string urlTemp = "";
                 if (Request.QueryString["id"] != null)
